@@ -1,0 +1,10 @@
+/// <summary>
+/// Active status by id with the turns left.
+/// </summary>
+[System.Serializable]
+public class StatusData: IData
+{
+	public string id;
+	public int currentDuration;
+	
+}

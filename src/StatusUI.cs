@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class StatusUI : MonoBehaviour {
+	[SerializeField] Text durationText;
+	[SerializeField] Image statusImage;
+
+	public void Init(CharacterStatus status) {
+		statusImage.sprite = status.info.pic;
+		statusImage.color = status.info.picColor;
+
+		// Permanent statuses show no duration.
+		durationText.text = status.info.isPermanent ? "" : status.CurrentDuration.ToString();
+	}
+}
