@@ -107,7 +107,7 @@ public class Card : ISerializable, System.IComparable<Card>
     {
         if (cardInfo.Type == CardType.Consumable)
         {
-            if (Spawner.ConsumableAction((ConsumableCardInfo)cardInfo, GameManager.Instance.ActivePlayer))
+            if (Spawner.ConsumableAction((ConsumableCardInfo)cardInfo, GameManager.Instance.ActivePlayer, false))
             {
                 // A consumable is removed only when its action succeeds. Items open the room UI
                 // and return false, so the caller keeps the card.

@@ -1,4 +1,3 @@
-using Stores;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using UnityEngine.Assertions;
 using PlayFab;
 using PlayFab.ClientModels;
 using System;
-using RoomGeneration;
 
 public enum Difficulty
 {
@@ -553,7 +551,7 @@ public class GameManager : MonoBehaviour, ISerializable
         yield return new WaitForSeconds(1.5f);
 
         camera.ToggleCircleAnimation(false);
-        camera.MoveTo(currentLevel.exitCell, iTween.EaseType.easeInOutCubic, 1, 1);
+        camera.MoveTo(currentLevel.exitCell, iTween.EaseType.easeInOutCubic, 1, 1, null, true, false);
 
         yield return new WaitForSeconds(2.3f);
 

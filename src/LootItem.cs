@@ -106,7 +106,7 @@ public class LootItem : ActiveItem
                 if (goldCount > 0)
                 {
                     modalDetails.questionSprite = GameManager.Instance.GetGoldSprite(goldCount);
-                    UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_FOUND_GOLD", goldCount.ToString(), ConsoleMessageType.Regular));
+                    UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_FOUND_GOLD", new[] { goldCount.ToString() }, ConsoleMessageType.Regular));
                     GameManager.Instance.ActivePlayer.inventory.GiveMoney(goldCount);
                     GameManager.Instance.eventsTracker.OnGetGoldFromChest(goldCount);
                 }

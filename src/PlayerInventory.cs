@@ -199,8 +199,8 @@ public class PlayerInventory : Inventory
         // still counts as broken.
         if (card.durability <= 0.001f)
         {
-            UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_ITEM_BROKEN", I2.Loc.LocalizationManager.GetTranslation(card.cardInfo.TitleLanguageKey), ConsoleMessageType.Negative), 0);
-            UIManager.Instance.WriteConsole(ConsoleType.Battle, new ConsoleMessage("CONSOLE_MESSAGE_ITEM_BROKEN", I2.Loc.LocalizationManager.GetTranslation(card.cardInfo.TitleLanguageKey), ConsoleMessageType.Negative), 0);
+            UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_ITEM_BROKEN", new[] { I2.Loc.LocalizationManager.GetTranslation(card.cardInfo.TitleLanguageKey) }, ConsoleMessageType.Negative), 0);
+            UIManager.Instance.WriteConsole(ConsoleType.Battle, new ConsoleMessage("CONSOLE_MESSAGE_ITEM_BROKEN", new[] { I2.Loc.LocalizationManager.GetTranslation(card.cardInfo.TitleLanguageKey) }, ConsoleMessageType.Negative), 0);
             // Unequip puts the card back into the card list, and RemoveCard then takes it out of
             // that list.
             Unequip(card);
@@ -270,7 +270,7 @@ public class PlayerInventory : Inventory
     {
         // Does nothing unless the whole inventory fits in the free capacity. It never moves part
         // of the inventory.
-        if (BackpackCapacity - BackpackItemsCount() < InventoryItemsCount())
+        if (BackpackCapacity - BackpackItemsCount() < InventoryItemsCount(true))
         {
             return;
         }

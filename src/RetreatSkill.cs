@@ -31,7 +31,7 @@ public class RetreatSkill : ActiveSkill
             GameManager.Instance.DelayFunction(() => {
                 // The room behind is looked up again when the delay ends, so it picks up the room
                 // that ReplaceRoom put there.
-                executor.TryMove(GameManager.Instance.CurrentLevel.GetRoom(executor.LocationRoom.location + Utility.DirectionToCell(executor.RoomOrientation)));
+                executor.TryMove(GameManager.Instance.CurrentLevel.GetRoom(executor.LocationRoom.location + Utility.DirectionToCell(executor.RoomOrientation)), true);
 
                 GameManager.Instance.eventsTracker.OnRetreatFromBattle();
             }, info.PerformTime);

@@ -68,7 +68,7 @@ public class RoarSkill : ActiveSkill
         }, executor.IsPlayer ? ConsoleMessageType.Positive : ConsoleMessageType.Negative));
         target.characterVisuals.ShowRetreat();
         // TryMove runs after the target's retreat animation.
-        GameManager.Instance.DelayFunction(() => target.TryMove(targetRoom), retreatInfo.PerformTime);
+        GameManager.Instance.DelayFunction(() => target.TryMove(targetRoom, true), retreatInfo.PerformTime);
     }
 
     public override bool TryExecute(Character executor, Character target, out string errorMessage)

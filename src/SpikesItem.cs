@@ -110,7 +110,7 @@ public class SpikesItem : Item
                 SoundManager.PlayOneShot(target.audioSource, missSound);
             }, DELAY);
 
-            target.characterVisuals.ShowMiss();
+            target.characterVisuals.ShowMiss(DELAY);
         }
 
         // Set after resolving, so any later entry returns early at the guard.

@@ -50,7 +50,7 @@ public static class Utility
         return new Cell(0, 0);
     }
 
-    public static bool IsDirectionVertical(Direction direction)
+    public static bool IsDirectionVertical(this Direction direction)
     {
         if (direction == Direction.Down || direction == Direction.Up)
             return true;

@@ -1,0 +1,7 @@
+public enum CardType
+{
+    Room,
+    Consumable,
+    Equipment,
+    Item
+}

@@ -1,0 +1,8 @@
+public enum ConsoleMessageType
+{
+    Regular,
+    Positive,
+    Negative,
+    Player,
+    Monster
+}

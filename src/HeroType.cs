@@ -1,0 +1,8 @@
+public enum HeroType
+{
+    Monk,
+    Catgirl,
+    Goth,
+    Entrepreneur,
+    Fatty
+}

@@ -1,0 +1,5 @@
+public interface IAdaptiveUI
+{
+    void SwitchToLandscape();
+    void SwitchToPortrait();
+}

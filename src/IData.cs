@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the plain saved-state classes.
+/// </summary>
+public interface IData
+{
+}

@@ -1,0 +1,4 @@
+public interface IMultilingual
+{
+    void UpdateLanguage();
+}

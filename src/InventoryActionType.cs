@@ -1,0 +1,8 @@
+public enum InventoryActionType
+{
+    Inventory,
+    EndScreen,
+    Shop,
+    Battle,
+    Roulette
+}

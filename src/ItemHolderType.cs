@@ -1,0 +1,5 @@
+public enum ItemHolderType
+{
+    Floor,
+    Wall
+}

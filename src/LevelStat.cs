@@ -1,0 +1,23 @@
+/// <summary>
+/// Balancing figures of one level description, filled by LevelDescription.CalculateStats.
+/// </summary>
+[System.Serializable]
+public class LevelStat
+{
+    public AttackerStat playerStat;
+    public int levelSize;
+    public float experienceFromRevealedRooms;
+    public StrFloatDictionary lootNumber;
+    public StrFloatDictionary lootCategoryNumber;
+    public float foodFromRooms;
+    public float foodPerRoom;
+    public float lootValue;
+    public float goldFromRooms;
+    public float enemiesNum;
+    public float enemyTurnsToKill;
+    public float enemyDamagePerLife;
+    public float experienceFromEnemies;
+    public float goldFromEnemies;
+    public float totalExperience;
+    public float totalValue;
+}

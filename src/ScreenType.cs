@@ -1,0 +1,16 @@
+public enum ScreenType
+{
+    MainMenu,
+    NewGame,
+    DailyChallenge,
+    HighScores,
+    Credits,
+    GameLevel,
+    Roulette,
+    Battle,
+    Shop,
+    EndLevel,
+    GameOver,
+    TextSlide,
+    Ad
+}

@@ -1,0 +1,12 @@
+public enum SettingType
+{
+    Blur,
+    Fps,
+    PowerSave,
+    Sound,
+    Music,
+    ScaleUI,
+    ScreenMode,
+    GlowActiveItems,
+    LootAnimation
+}

@@ -1,0 +1,15 @@
+public enum SkillType
+{
+    None,
+    Attack,
+    Roar,
+    Retreat,
+    Switch,
+    Punch,
+    Bleed,
+    Fast,
+    Undead,
+    Mine,
+    Trader,
+    Discoverer
+}

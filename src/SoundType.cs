@@ -1,0 +1,7 @@
+public enum SoundType
+{
+    Ambient,
+    Music,
+    SFX,
+    UI
+}

@@ -1,0 +1,11 @@
+public enum StatusType
+{
+    NeedRest,
+    Tired,
+    Hangover,
+    Bleeding,
+    Stunned,
+    Starvation,
+    Energized,
+    Blessed
+}

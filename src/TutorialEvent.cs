@@ -1,0 +1,8 @@
+public enum TutorialEvent
+{
+    RouletteBarSelect,
+    SkillsTreeOpened,
+    LootItem,
+    ItemEquipped,
+    ProceedToNextLevel
+}
