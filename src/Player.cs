@@ -70,10 +70,7 @@ public class Player : Character
         specialRolls = maxRolls;
     }
 
-    public override IData GetState()
-    {
-        return data;
-    }
+    public override IData GetState() => data;
 
     /// <summary>
     /// Everything is restored before Init, because moving into the saved room may start a battle
@@ -239,77 +236,23 @@ public class Player : Character
         }
     }
 
-    public override float Damage
-    {
-        get
-        {
-            return GetStat(StatType.Damage);
-        }
-    }
+    public override float Damage => GetStat(StatType.Damage);
 
-    public override float Evasion
-    {
-        get
-        {
-            return GetStat(StatType.Evasion);
-        }
-    }
+    public override float Evasion => GetStat(StatType.Evasion);
 
-    public override float Defence
-    {
-        get
-        {
-            return GetStat(StatType.Defence);
-        }
-    }
+    public override float Defence => GetStat(StatType.Defence);
 
-    public override float CritChance
-    {
-        get
-        {
-            return GetStat(StatType.CritChance);
-        }
-    }
+    public override float CritChance => GetStat(StatType.CritChance);
 
-    public override float CritMultiplier
-    {
-        get
-        {
-            return GetStat(StatType.CritMultiplier);
-        }
-    }
+    public override float CritMultiplier => GetStat(StatType.CritMultiplier);
 
-    public override float Accuracy
-    {
-        get
-        {
-            return GetStat(StatType.Accuracy);
-        }
-    }
+    public override float Accuracy => GetStat(StatType.Accuracy);
 
-    public float Capacity
-    {
-        get
-        {
-            return GetStat(StatType.Capacity);
-        }
-    }
+    public float Capacity => GetStat(StatType.Capacity);
 
-    public override bool IsHostile
-    {
-        get
-        {
-            return false;
-        }
-    }
+    public override bool IsHostile => false;
 
-    public override bool IsPlayer
-    {
-        get
-        {
-            return true;
-        }
-    }
+    public override bool IsPlayer => true;
 
     public override float GetBaseStat(StatType type)
     {
@@ -392,13 +335,7 @@ public class Player : Character
         return result;
     }
 
-    public HeroType Type
-    {
-        get
-        {
-            return type;
-        }
-    }
+    public HeroType Type => type;
 
     /// <summary>
     /// Kept in PlayerPrefs by hero type, so the prefab that a purchase unlocks and the copies on
@@ -418,24 +355,12 @@ public class Player : Character
 
     #region Progress
 
-    public int Level
-    {
-        get
-        {
-            return level;
-        }
-    }
+    public int Level => level;
 
     /// <summary>
     /// One PlayerLevel entry per hero level, the first being the starting level.
     /// </summary>
-    public int MaxLevel
-    {
-        get
-        {
-            return GameManager.Instance.PlayerLevelBonuses.Length;
-        }
-    }
+    public int MaxLevel => GameManager.Instance.PlayerLevelBonuses.Length;
 
     /// <summary>
     /// Experience needed to reach this level from the one below it.
@@ -514,13 +439,7 @@ public class Player : Character
 
     #region Needs
 
-    public float MaxHunger
-    {
-        get
-        {
-            return maxHunger;
-        }
-    }
+    public float MaxHunger => maxHunger;
 
     /// <summary>
     /// Kept within 0 and MaxHunger. At 0 the hero starves until it eats again. Food beyond a full
@@ -557,25 +476,9 @@ public class Player : Character
         }
     }
 
-    public float SpecialRolls
-    {
-        get
-        {
-            return specialRolls;
-        }
-        set
-        {
-            specialRolls = value;
-        }
-    }
+    public float SpecialRolls { get => specialRolls; set => specialRolls = value; }
 
-    public float MaxRolls
-    {
-        get
-        {
-            return maxRolls;
-        }
-    }
+    public float MaxRolls => maxRolls;
 
     public void Sleep()
     {
@@ -751,7 +654,8 @@ public class Player : Character
     {
         lockMovement = true;
 
-        characterVisuals.UpdateOrientation(item.transform.position.x < transform.position.x ? Direction.Left : Direction.Right);
+        // Orientation names the side behind the hero, so it faces away from it.
+        characterVisuals.UpdateOrientation(item.transform.position.x < transform.position.x ? Direction.Right : Direction.Left);
         iTween.MoveTo(gameObject, iTween.Hash("easetype", iTween.EaseType.easeInOutCubic, "x", item.transform.position.x, "time", moveAnimationTime));
 
         GameManager.Instance.DelayFunction(() =>
