@@ -1,5 +1,5 @@
 // Stand-in for Unity's deserialiser: builds prefabs, assets and the scene's objects from assets/*.json.
-// Format. Each *.json file is one object: top-level name → definition. scene.json holds the scene's objects; every
+// Format. Each *.json file is one object: top-level name → definition. scene*.json hold the scene's objects; every
 // other file holds prefabs and assets. Names are unique over all files. Comments and trailing commas are allowed.
 //   GameObject:  { "$components": { "TypeName": { field: value, ... }, ... },   (added in this order)
 //                  "$children": { "ChildName": { same form } }, "$active": false, "$tag": "MainCamera" }
@@ -73,7 +73,7 @@ namespace UnityEngine
                     }
                     var go = Build(p.Name, p.Value, null, where, built);
                     named[p.Name] = go;
-                    if (file == "scene.json") scene.Add(go);
+                    if (file.StartsWith("scene")) scene.Add(go);
                 }
             }
             foreach (var (target, def, where) in pending) SetFields(target, def, where);
