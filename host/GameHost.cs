@@ -206,6 +206,16 @@ public class GameHost
             sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: floor {0} room {1} health {2:0.#}/{3:0.#} hunger {4:0.#}/{5:0.#} gold {6}",
                 gm.CurrentLevel?.Number, room == null ? "-" : "(" + room.location.x + ", " + room.location.y + ")",
                 pl.Health, pl.MaxHealth, pl.Hunger, pl.MaxHunger, pl.inventory?.Money));
+            // The rooms the player sees: * the player's, ! an enemy, > a passage the player can take.
+            var rooms = new List<string>();
+            for (int y = 0; gm.CurrentLevel != null && y < gm.CurrentLevel.Size.y; y++)
+                for (int x = 0; x < gm.CurrentLevel.Size.x; x++)
+                {
+                    var r = gm.CurrentLevel.GetRoom(x, y);
+                    if (r == null || !r.IsVisible) continue;
+                    rooms.Add("(" + x + "," + y + ")" + r.Type + (r == room ? "*" : "") + (r.HasEnemy ? "!" : "") + (room != null && r != room && room.IsConnected(r) ? ">" : ""));
+                }
+            sb.AppendLine("rooms: " + string.Join(" ", rooms));
         }
         return sb.ToString().TrimEnd();
     }

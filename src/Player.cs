@@ -64,6 +64,9 @@ public class Player : Character
 
     void Awake()
     {
+        // A copy restored while inactive (the high-score rows) is already set up.
+        if (inventory != null)
+            return;
         inventory = new PlayerInventory(OnInventoryChanged, this);
         health = maxHealth;
         hunger = maxHunger;
@@ -81,6 +84,7 @@ public class Player : Character
     {
         data = (PlayerData)_data;
 
+        inventory ??= new PlayerInventory(OnInventoryChanged, this);
         inventory.SetState(data.inventory);
 
         damage = data.damage;

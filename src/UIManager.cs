@@ -140,8 +140,11 @@ public class UIManager : MonoBehaviour, ISerializable {
 		TutorialManager.Instance.OnScreenChange(type);
 	}
 
+	// A hidden screen refreshes when it is shown (UIScreen.Show), so only a visible one is updated now.
 	public void UpdateScreen(ScreenType type) {
-		GetScreen(type).UpdateData();
+		UIScreen screen = GetScreen(type);
+		if (screen.gameObject.activeSelf)
+			screen.UpdateData();
 	}
 
 	public void HidePopups(ScreenType type) {
@@ -439,12 +442,8 @@ public class UIManager : MonoBehaviour, ISerializable {
 	public void UpdateLanguage(string languageCode) {
 		LocalizationManager.CurrentLanguageCode = languageCode;
 
-		HashSet<IMultilingual> multilinguals = new HashSet<IMultilingual>(FindObjectsOfType<MonoBehaviour>().OfType<IMultilingual>());
-		multilinguals.UnionWith(GetComponentsInChildren<IMultilingual>(true));
-		foreach (UIScreen screen in screens) {
-			multilinguals.UnionWith(screen.GetComponentsInChildren<IMultilingual>(true));
-		}
-		foreach (IMultilingual multilingual in multilinguals) {
+		// Hidden screens and popups too, so they show the new language when they open.
+		foreach (IMultilingual multilingual in FindObjectsOfType<MonoBehaviour>(true).OfType<IMultilingual>()) {
 			multilingual.UpdateLanguage();
 		}
 	}

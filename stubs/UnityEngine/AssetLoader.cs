@@ -252,17 +252,15 @@ namespace UnityEngine
                 var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name == name).FirstOrDefault(x =>
                     x.GetParameters().Length == (given ? 1 : 0) || !given && arg0 != null && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsAssignableFrom(arg0));
                 if (m == null) continue;
-                var fixedArgs = given ? new[] { Value(arg, m.GetParameters()[0].ParameterType, null, where) } : null;
-                int n = m.GetParameters().Length;
-                Action<object> invoke = x => m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, n == 0 ? null : fixedArgs ?? new[] { x }, null);
-                ev.listeners.Add(arg0 == null ? (UnityAction)(() => invoke(null))
-                    : (Delegate)typeof(AssetLoader).GetMethod(nameof(Listener), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(arg0).Invoke(null, new object[] { invoke }));
+                var wired = new PersistentCall { target = (Object)target, methodName = name, hasArgument = given };
+                if (given && Value(arg, m.GetParameters()[0].ParameterType, null, where) is Object o) wired.objectArgument = o;
+                else if (given) wired.stringArgument = arg.ValueKind == JsonValueKind.String ? arg.GetString() : arg.GetRawText();
+                ev.persistentCalls.Add(wired);
                 return;
             }
             Error(where, "no method " + name + " for this call on " + key.Substring(0, dot));
         }
 
-        static UnityAction<T> Listener<T>(Action<object> invoke) => x => invoke(x);
 
         // ---- what Unity leaves in unset fields, and placeholders for engine-typed ones ----
 

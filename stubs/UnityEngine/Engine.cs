@@ -47,7 +47,9 @@ namespace UnityEngine
                 var mb = behaviours[i];
                 if (!mb.started && Ready(mb)) { mb.started = true; Call(mb, "Start"); }
             }
-            foreach (var mb in behaviours.ToArray()) if (mb.started && Ready(mb)) Call(mb, "Update");
+            // Only behaviours already enabled when the updates begin: one enabled by another's Update
+            // (a popup opened by a key press) gets its first Update next frame, and does not see the same key.
+            foreach (var mb in behaviours.Where(b => b.started && Ready(b)).ToArray()) if (Ready(mb)) Call(mb, "Update");
             Tick(false);
             foreach (var mb in behaviours.ToArray()) if (mb.started && Ready(mb)) Call(mb, "LateUpdate");
             Tick(true);
@@ -182,13 +184,13 @@ namespace UnityEngine
             foreach (Transform ch in go.transform) Mark(ch.gameObject);
         }
 
-        internal static IEnumerable<Object> SceneObjects(Type type)
+        internal static IEnumerable<Object> SceneObjects(Type type, bool includeInactive = false)
         {
             var stack = new Stack<GameObject>(roots.AsEnumerable().Reverse());
             while (stack.Count > 0)
             {
                 var go = stack.Pop();
-                if (!go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy && !includeInactive) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.components)
                     if (type.IsInstanceOfType(c) && Object.Alive(c)) yield return c;

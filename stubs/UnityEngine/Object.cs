@@ -34,7 +34,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.SceneObjects(type).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.SceneObjects(typeof(T)).Cast<T>().ToArray();
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Engine.SceneObjects(typeof(T), includeInactive).Cast<T>().ToArray();
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);

@@ -104,9 +104,31 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => m_IsOn;
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (value && group != null) group.TurnOthersOff(this);
+                onValueChanged.Invoke(value);
+            }
         }
-        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+        public ToggleGroup group;
+        // In a group that allows no switch-off, a click on the toggle that is on leaves it on.
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable() && !(isOn && group != null && !group.allowSwitchOff)) isOn = !isOn;
+        }
+    }
+
+    // The scene's groups of exclusive toggles (difficulty, tabs): turning one on turns the others off.
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
+        internal void TurnOthersOff(Toggle on)
+        {
+            foreach (var t in FindObjectsOfType<Toggle>(true))
+                if (t != on && t.group == this) t.isOn = false;
+        }
     }
 
     public class InputField : Selectable
