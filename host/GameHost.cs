@@ -299,10 +299,13 @@ public class GameHost
     }
 
     // The best active T named NAME, or null with why not.
+    // NAME#N takes the Nth active one of that name (1-based), e.g. the third of the roulette's room bars.
     T Find<T>(string name, out string why) where T : Component
     {
+        int hash = name.LastIndexOf('#'), nth = 1;
+        if (hash > 0 && int.TryParse(name[(hash + 1)..], out nth)) name = name[..hash]; else nth = 1;
         var all = Named(name).Select(g => g.GetComponent<T>()).Where(c => c != null).ToList();
-        var found = all.FirstOrDefault(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled));
+        var found = all.Where(c => c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled)).Skip(nth - 1).FirstOrDefault();
         why = found != null ? null : all.Count > 0 ? "error: " + typeof(T).Name + " " + name + " is not active"
             : "error: no " + (typeof(T) == typeof(Transform) ? "object" : typeof(T).Name) + " named " + name;
         return found;
