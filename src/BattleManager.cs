@@ -199,7 +199,7 @@ public class BattleManager : MonoBehaviour, ISerializable
             actionQueue.Add(delegate()
             {
                 enemy.PerformSkill(enemy.DecideAction(player, true, out selectedCard), player);
-            }, 0f, Spawner.Instance.GetActiveSkillInfo(SkillType.Attack).TotalTime);
+            }, 0f, Spawner.Instance.GetActiveSkillInfo(enemy.DecideAction(player, true, out _)).TotalTime);
             actionQueue.Add(delegate() // change character for next turn
             {
                 data.playerTurn = true;
@@ -211,7 +211,7 @@ public class BattleManager : MonoBehaviour, ISerializable
             actionQueue.Add(delegate()
             {
                 enemy.PerformSkill(selectedSkill, player);
-            }, 0f, Spawner.Instance.GetActiveSkillInfo(SkillType.Attack).TotalTime);
+            }, 0f, Spawner.Instance.GetActiveSkillInfo(selectedSkill).TotalTime);
             actionQueue.Add(delegate() // change character for next turn
             {
                 data.playerTurn = true;

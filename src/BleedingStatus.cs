@@ -42,7 +42,7 @@ public class BleedingStatus : CharacterStatus
         // player's bleeding is shown.
         if (UIManager.Instance.CurrentScreen == ScreenType.Battle)
         {
-            UIManager.Instance.WriteConsole(ConsoleType.Battle, new ConsoleMessage("CONSOLE_MESSAGE_BLEEDING", new string[] { LocalizationManager.GetTranslation(character.NameLanguageKey), value.ToString() }, (character.IsPlayer) ? ConsoleMessageType.Positive : ConsoleMessageType.Negative));
+            UIManager.Instance.WriteConsole(ConsoleType.Battle, new ConsoleMessage("CONSOLE_MESSAGE_BLEEDING", new string[] { LocalizationManager.GetTranslation(character.NameLanguageKey), value.ToString() }, (character.IsPlayer) ? ConsoleMessageType.Negative : ConsoleMessageType.Positive));
         }
         else
         if (character.IsPlayer)

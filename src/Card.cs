@@ -109,13 +109,13 @@ public class Card : ISerializable, System.IComparable<Card>
         {
             if (Spawner.ConsumableAction((ConsumableCardInfo)cardInfo, GameManager.Instance.ActivePlayer, false))
             {
-                // A consumable is removed only when its action succeeds. Items open the room UI
-                // and return false, so the caller keeps the card.
+                // A consumable is removed only when its action succeeds. Room cards open the room
+                // UI and return false, so the caller keeps the card.
                 GameManager.Instance.ActivePlayer.inventory.RemoveCard(this);
                 return true;
             }
         }
-        else if (cardInfo.Type == CardType.Item)
+        else if (cardInfo.Type == CardType.Room)
         {
             UIManager.Instance.ToggleRoomTransform(true, room, this);
         }

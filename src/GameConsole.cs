@@ -9,7 +9,7 @@ using I2.Loc;
 /// Shows up to MAX_LINES messages, each written after its own delay, one at a time in the order
 /// they were queued.
 /// </summary>
-public class GameConsole : MonoBehaviour
+public class GameConsole : MonoBehaviour, IMultilingual
 {
 	public const int MAX_LINES = 5;
 
@@ -152,6 +152,11 @@ public class GameConsole : MonoBehaviour
 	}
 
 
+
+	public void UpdateLanguage()
+	{
+		UpdateConsole();
+	}
 
 	public void LoadData(List<ConsoleMessage> loadedMessages)
 	{

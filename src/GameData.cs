@@ -22,11 +22,9 @@ public class GameData: IData
         
     }
     
-    /// <summary>
-    /// Only seed and eventsTracker are set here; the other fields are filled in later.
-    /// </summary>
     public GameData(Difficulty difficulty, Player player, int seed, bool isDailyChallenge)
     {
+        this.difficulty = difficulty;
         this.seed = seed;
         eventsTracker = new EventsTracker(player.Type, difficulty, isDailyChallenge,seed);
     }

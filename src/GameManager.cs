@@ -152,6 +152,7 @@ public class GameManager : MonoBehaviour, ISerializable
     {
         PlayFabSettings.TitleId = "YOUR_PLAYFAB_TITLE_ID";
         Application.targetFrameRate = 60;
+        IAPManager = new IAPManager();
     }
     private void Update()
     {
@@ -228,6 +229,8 @@ public class GameManager : MonoBehaviour, ISerializable
     {
         SaveGame();     
     }
+
+    public IAPManager IAPManager { get; private set; }
 
     public bool IsFullVersion
     {
@@ -381,6 +384,9 @@ public class GameManager : MonoBehaviour, ISerializable
         Room newRoom = CurrentLevel.ReplaceRoom(type, selectedRoom, null, true, !revealedWithCard || type == RoomType.Shop, true, true, false, false);
 
         newRoom.isRevealedWithCard = revealedWithCard;
+        // A room card from the room's action bar turns the hero's own room: the hero goes with it.
+        if (player.LocationRoom == selectedRoom)
+            player.Move(newRoom, true);
 
         UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_ROOM_REVEALED", new string[2] { LocalizationManager.GetTranslation(type.ToString().ToUpper()), 5f.ToString() }, ConsoleMessageType.Regular));
         // Each revealed room gives 5 experience, the same amount the console message reports.

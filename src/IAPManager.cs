@@ -63,6 +63,7 @@ public class IAPManager : IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
+        EnablePurchase(e.purchasedProduct.definition.id);
         return PurchaseProcessingResult.Complete;
     }
 

@@ -197,6 +197,11 @@ public class LoginUI : MonoBehaviour
     
     private void OnFailLogin(PlayFabError error)
     {
+        if (PlayerPrefs.GetInt("IS_LOGGED_IN") > 0)
+        {
+            PlayerPrefs.SetInt("IS_LOGGED_IN", 0);
+            Init(onLoginCallback);
+        }
         loginButton.interactable = true;
         signupButton.interactable = true;
         Debug.Log(error);

@@ -141,7 +141,7 @@ public class NewGameUI : UIScreen, IAdaptiveUI
 		Utility.SetText(regularTitleText, "REGULAR_DIFFICULTY");
 		// Evaluates to 25.
 		const float casualModifier = 100f * (1.25f - 1f);
-		const float regularModifier = 19.999998f;
+		const float regularModifier = 20f;
 		Utility.SetText(casualDescriptionText, "CASUAL_DIFFICULTY_DESCRIPTION", casualModifier + "%", regularModifier + "%");
 		Utility.SetText(regularDescriptionText, "REGULAR_DIFFICULTY_DESCRIPTION");
 		Utility.SetText(startText, "START");
@@ -202,6 +202,9 @@ public class NewGameUI : UIScreen, IAdaptiveUI
 		startButton.interactable = !block;
 		blockingPanel.SetActive(block);
 		lockObject.SetActive(block);
+		purchaseButtonText.text = GameManager.Instance.IAPManager.GetIAPPrice(id);
+		purchaseButton.onClick.RemoveAllListeners();
+		purchaseButton.onClick.AddListener(() => GameManager.Instance.IAPManager.OnPurchaseClicked(id));
 	}
 
 	public void StartedDailyChallenge(int seed)

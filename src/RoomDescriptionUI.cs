@@ -80,6 +80,9 @@ public class RoomDescriptionUI : MonoBehaviour
             new EventButtonDetails(LocalizationManager.GetTranslation("REVEAL") + " " + LocalizationManager.GetTranslation(clickedCard.cardInfo.TitleLanguageKey).ToLower(), () => {
                 UseForRoom(clickedCard);
             }),
+            new EventButtonDetails(LocalizationManager.GetTranslation("LUCK") + " +30", () => {
+                UseForLuck(clickedCard);
+            }),
             new EventButtonDetails(LocalizationManager.GetTranslation("CANCEL")));
 
         dialog.contentObjects = new GameObject[] { Spawner.Instance.SpawnCard(clickedCard) };

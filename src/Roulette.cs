@@ -5,8 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The room wheel: one Sector per room type of the floor, sized by its odds. Picking a room type
-/// moves the player's luck onto it, spins the wheel and reveals the selected room as the rolled
-/// type.
+/// moves the player's luck onto it; the spin then turns the wheel and reveals the selected room as
+/// the rolled type.
 /// </summary>
 public class Roulette : MonoBehaviour {
 	[Serializable]
@@ -50,8 +50,8 @@ public class Roulette : MonoBehaviour {
 
 	/// <summary>
 	/// Rebuilds the wheel and the room bars from the floor's odds. With a picked type (not Unknown)
-	/// the player's luck, in percentage points, moves to that type from the others in proportion,
-	/// and the roll starts.
+	/// the player's luck, in percentage points, moves to that type from the others in proportion;
+	/// the roll waits for StartRoll, so a room card may be used first.
 	/// </summary>
 	public void Generate(RoomType picked) {
 		if (isRolling) {
@@ -103,6 +103,14 @@ public class Roulette : MonoBehaviour {
 
 		if (picked != RoomType.Unknown) {
 			GameManager.Instance.eventsTracker.OnRoulettePickedRoom(picked, probabilities);
+		}
+	}
+
+	/// <summary>
+	/// The spin button: rolls for the picked room type; with none picked the wheel stays still.
+	/// </summary>
+	public void StartRoll() {
+		if (!isRolling && pickedRoom != RoomType.Unknown) {
 			StartCoroutine(Roll());
 		}
 	}
@@ -184,6 +192,7 @@ public class Roulette : MonoBehaviour {
 	/// Marks the rolled room's sector and shows the rolled-room popup, then runs callback.
 	/// </summary>
 	public void HighlightRolledRoom(Action callback) {
+		isRolling = true;
 		for (int i = 0; i < probabilities.Count; i++) {
 			sectors[i].ToggleHighlight(probabilities[i].roomType == rolledRoom);
 		}

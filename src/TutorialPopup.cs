@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Tutorial hint box. Its text comes from the current slide rather than from UpdateData or
-/// UpdateLanguage.
+/// Tutorial hint box. Its text comes from the current slide, shown again on a language change.
 /// </summary>
 public class TutorialPopup : UIPopup {
 
@@ -21,7 +20,9 @@ public class TutorialPopup : UIPopup {
 	
 	public override void UpdateData() {}
 
-	public override void UpdateLanguage() {}
+	public override void UpdateLanguage() {
+		Refresh();
+	}
 
 	public bool IsActive {
 		get {

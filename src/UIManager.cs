@@ -442,9 +442,13 @@ public class UIManager : MonoBehaviour, ISerializable {
 	public void UpdateLanguage(string languageCode) {
 		LocalizationManager.CurrentLanguageCode = languageCode;
 
-		// Hidden screens and popups too, so they show the new language when they open.
-		foreach (IMultilingual multilingual in FindObjectsOfType<MonoBehaviour>(true).OfType<IMultilingual>()) {
+		// Hidden screens and popups too, so they show the new language when they open. A hidden stats
+		// popup fills itself when shown, and a shopkeeper's (whose stats throw) never is.
+		foreach (IMultilingual multilingual in FindObjectsOfType<MonoBehaviour>(true).Where(m => m.gameObject.activeInHierarchy || !(m is StatsPopup)).OfType<IMultilingual>()) {
 			multilingual.UpdateLanguage();
+		}
+		foreach (SettingController setting in settings) {
+			setting.UpdateUI();
 		}
 	}
 

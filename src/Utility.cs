@@ -8,20 +8,20 @@ using I2.Loc;
 public static class Utility
 {
     /// <summary>
-    /// The larger axis decides: x picks Up or Down and y picks Right or Left. On a tie y wins, so
-    /// (2,2) gives Right and (0,0) gives Left.
+    /// The larger axis decides: x picks Right or Left and y picks Up or Down. On a tie y wins, so
+    /// (2,2) gives Up and (0,0) gives Down.
     /// </summary>
     public static Direction ToDirection(this Cell target)
     {
         if (Mathf.Abs(target.x) > Mathf.Abs(target.y))
         {
             if (target.x > 0)
-                return Direction.Up;
-            return Direction.Down;
+                return Direction.Right;
+            return Direction.Left;
         }
         if (target.y > 0)
-            return Direction.Right;
-        return Direction.Left;
+            return Direction.Up;
+        return Direction.Down;
     }
 
     public static Vector2 DirectionToVector(Direction direction)

@@ -26,7 +26,7 @@ public class StartTests
         var next = Game.Neighbour(r => r.Type == RoomType.Unknown);
         game.Tap(next);
         Assert.Equal(ScreenType.Roulette, Game.Screen);
-        game.Do("press RoomBar(Clone)", "wait 8");
+        game.Do("press RoomBar(Clone)", "press SpinButton", "wait 8");
         Assert.Equal(ScreenType.GameLevel, Game.Screen);
         Assert.NotEqual(RoomType.Unknown, Game.Manager.CurrentLevel.GetRoom(next.location).Type);
         game.Tap(Game.Manager.CurrentLevel.GetRoom(next.location));
