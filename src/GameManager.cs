@@ -1047,10 +1047,11 @@ public class GameManager : MonoBehaviour, ISerializable
         RoomConnection connection = ActivePlayer.LocationRoom.GetConnection(ActivePlayer.LocationRoom.location + new Cell(0, 1));
 
         // A ladder can be placed only when the room has a hole above and the connection from that
-        // cell leads into this room. Placing it makes the connection two-way.
+        // cell leads into this room. Placing it makes the connection two-way and shows the room above.
         if (ActivePlayer.LocationRoom.HasHoleAbove() && connection.ToRoom == ActivePlayer.LocationRoom)
         {
             connection.IsBilateral = true;
+            ActivePlayer.LocationRoom.UnlockVisionAround();
             eventsTracker.OnPutLadder(connection.FromRoom.Type);
             return true;
         }

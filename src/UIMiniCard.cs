@@ -92,8 +92,8 @@ public class UIMiniCard : MonoBehaviour
             }
         }
 
-        // SetLabel dereferences card, so a label on a null card would throw.
-        if (cardText != null) SetLabel(card, numberOfCards, price);
+        // A blank padding slot has no card to label.
+        if (cardText != null && card != null) SetLabel(card, numberOfCards, price);
     }
 
     public void InitRoomCard(Card card, Action<UIMiniCard> onClickAction = null)
@@ -107,6 +107,7 @@ public class UIMiniCard : MonoBehaviour
     public void InitEmptyCard(Sprite image, Color backgroundColor, Action<UIMiniCard> onClickAction = null)
     {
         Card = null;
+        if (cardText != null) cardText.text = "";
         
         cardImage.sprite = image;
         

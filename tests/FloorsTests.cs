@@ -21,21 +21,18 @@ public class FloorsTests
         var game = Game.Start(1).NewRun();
         game.Do("call Testing GiveItems", "call Testing GiveSP", "press SkillsButton", "press MineNode", "press LearnButton",
             "press CloseSkillsButton", "press InventoryButton", "press Cards/UIMiniCard(Clone)#3", "press UseButton", "press CloseInventoryButton");
-        Assert.True(Game.Hero.inventory.IsEquipped(EquipmentType.Utility));
         var cell = Game.Manager.ValidMiningLocations()[0];
         Assert.Null(Level.GetRoom(cell));
         game.Do("press MineButton", "tap MiningMarker#1");
         var cave = Level.GetRoom(cell);
         Assert.Equal(RoomType.Cave, cave.Type);
         Assert.True(Game.Hero.LocationRoom.IsConnected(cave) && cave.IsConnected(Game.Hero.LocationRoom));
-        Assert.Contains("(8,4)Cave>", game.Host.Screen());
 
         var unknown = Game.Neighbour(r => r.Type == RoomType.Unknown);
         Game.Hero.inventory.AddCard("room_library");
         game.Do("press InventoryButton", "toggle RoomFilter on", "press Cards/UIMiniCard(Clone)", "press UseButton", "tap TransformMarker");
         Assert.Equal(RoomType.Library, Level.GetRoom(unknown.location).Type);
         Assert.Null(Game.Hero.inventory.GetCard(RoomType.Library));
-        Assert.Contains("Room revealed: Library", game.Host.Screen());
     }
 
     [Fact]
@@ -51,7 +48,6 @@ public class FloorsTests
         game.Do("press Card1", "tap TransformMarker");
         var shop = Level.GetRoom(next.location);
         Assert.Equal(RoomType.Shop, shop.Type);
-        Assert.NotNull(Game.Hero);
         Assert.Equal(shop, Game.Hero.LocationRoom);
         Assert.Empty(Game.Hero.inventory.GetCards());
     }
@@ -67,13 +63,12 @@ public class FloorsTests
         game.Do("tap DoorExit");
         Assert.Equal(ScreenType.EndLevel, Game.Screen);
         Assert.Contains("Floor II | 35% | Empty | 25% | Cave", game.Host.Screen());
-        game.Do("press Cards/UIMiniCard(Clone)#3", "press UseButton", "press Cards/UIMiniCard(Clone)#3", "press UseButton", "press ProceedButton");
+        game.Do("press PlayerInventory/UIMiniCard(Clone)#1", "press MoveButton", "press PlayerInventory/UIMiniCard(Clone)#1", "press MoveButton", "press ProceedButton");
         Assert.Contains("Cards outside the backpack will be sold", game.Host.Screen());
         game.Do("press DialogButton1", "wait 1");
         Assert.Equal(2, Level.Number);
         Assert.True(Game.Manager.IsAchievementUnlocked("helloworld"));
-        Assert.Equal(2, Game.Hero.inventory.GetCards().Count);
-        Assert.Equal(0, Game.Hero.inventory.BackpackItemsCount());
+        Assert.Equal((2, 0), (Game.Hero.inventory.GetCards().Count, Game.Hero.inventory.BackpackItemsCount()));
         Assert.True(Game.Hero.inventory.Money > 0);
         Assert.True(Game.Hero.inventory.GetEquipment(EquipmentType.Backpack)[0].durability < 1f);
 

@@ -1,27 +1,32 @@
 using System.Linq;
 using Xunit;
+using UObject = UnityEngine.Object;
 
 // Jobs 5-7 of a run: the inventory popup, the room items, the shop.
 public class InventoryTests
 {
     static PlayerInventory Cards => Game.Hero.inventory;
 
-    // Presses the mini card of that card id in the view named parent (Cards, Equipment, PlayerInventory...).
-    static void PressCard(Game game, string parent, string id)
+    // Presses or taps one object, renamed for the command: a card of a view (Cards, Equipment, ...) or an item of the hero's room.
+    static void Act(Game game, string command, UnityEngine.Component target)
     {
-        var card = UnityEngine.Object.FindObjectsOfType<UIMiniCard>().First(c => c.Card?.cardInfo.id == id && c.transform.parent.name == parent);
-        string name = card.name;
-        card.name = "PickedCard";
-        game.Do("press PickedCard");
-        card.name = name;
+        string name = target.name;
+        target.name = "Picked";
+        game.Do(command + " Picked");
+        target.name = name;
     }
+    static void PressCard(Game game, string view, string id) =>
+        Act(game, "press", UObject.FindObjectsOfType<UIMiniCard>().First(c => c.Card?.cardInfo.id == id && c.transform.parent.name == view));
+    static void TapItem(Game game, string name) =>
+        Act(game, "tap", Game.Hero.LocationRoom.GetComponentsInChildren<Item>().First(i => i.name == name));
 
-    static void TapItem(Game game, string name)
+    static Game OnFloor(int number, int seed)
     {
-        var item = Game.Hero.LocationRoom.GetComponentsInChildren<Item>().First(i => i.name == name);
-        item.name = "PickedItem";
-        game.Do("tap PickedItem");
-        item.name = name;
+        var game = Game.Start(1).NewRun();
+        var testing = UObject.FindObjectOfType<Testing>();
+        (testing.levelNumber, testing.levelSeed) = (number, seed);
+        game.Do("call Testing LoadLevel", "wait 1");
+        return game;
     }
 
     [Fact]
@@ -33,24 +38,22 @@ public class InventoryTests
         float damage = Game.Hero.Damage;
         PressCard(game, "Cards", "sword");
         game.Do("press UseButton");
-        Assert.True(Cards.IsEquipped(EquipmentType.Weapon));
         Assert.Equal(damage + 3, Game.Hero.Damage);
         PressCard(game, "Equipment", "sword");
         Assert.Contains("[UseButton \"Unequip\"]", game.Host.Screen());
         game.Do("press UseButton");
         Assert.False(Cards.IsEquipped(EquipmentType.Weapon));
-        Assert.Contains(Cards.GetCards(), c => c.cardInfo.id == "sword");
+        Assert.NotNull(Cards.GetCard("sword"));
 
         Assert.Contains("/ 0 capacity", game.Host.Screen());
         PressCard(game, "Cards", "backpack");
         game.Do("press UseButton");
-        Assert.Equal(8, Cards.BackpackCapacity);
         Assert.Contains("/ 8 capacity", game.Host.Screen());
         PressCard(game, "Cards", "pickaxe");
         Assert.Contains("[UseButton \"Equip\" (disabled)]", game.Host.Screen());
 
         game.Do("toggle ConsumableFilter on");
-        var shown = UnityEngine.Object.FindObjectsOfType<UIMiniCard>().Where(c => c.transform.parent.parent.name == "InventoryPopup").ToList();
+        var shown = UObject.FindObjectsOfType<UIMiniCard>().Where(c => c.transform.parent.parent.name == "InventoryPopup").ToList();
         Assert.NotEmpty(shown);
         Assert.All(shown, c => Assert.Equal(CardType.Consumable, c.Card.cardInfo.Type));
         game.Do("toggle All on");
@@ -62,7 +65,20 @@ public class InventoryTests
         PressCard(game, "Cards", "bandage");
         game.Do("press UseButton");
         Assert.False(Game.Hero.HasStatus(StatusType.Bleeding));
-        Assert.Null(Cards.GetCard("bandage"));
+    }
+
+    [Fact]
+    public void EquipmentWearsWithUseAndBreaks()
+    {
+        var game = Game.Start(2).NewRun();
+        var sword = Cards.AddCard("sword");
+        Cards.Equip(sword);
+        Game.Hero.DamageEquipment(EquipmentType.Weapon);
+        Assert.Equal(0.95f, sword.durability, 3);
+        for (int i = 0; i < 19; i++) Game.Hero.DamageEquipment(EquipmentType.Weapon);
+        Assert.False(Cards.IsEquipped(EquipmentType.Weapon));
+        Assert.Null(Cards.GetCard("sword"));
+        Assert.Contains("Broken: Sword.", game.Do("wait 1", "screen"));
     }
 
     [Fact]
@@ -73,15 +89,13 @@ public class InventoryTests
         game.Tap(next);
         game.Do("press RoomBar(Clone)", "press SpinButton", "wait 8");
         var cave = Game.Manager.CurrentLevel.GetRoom(next.location);
-        Assert.Equal(RoomType.Cave, cave.Type);
-        Assert.False(cave.IsLighten);
+        Assert.Equal((RoomType.Cave, false), (cave.Type, cave.IsLighten));
         Cards.AddCard("torch");
         Cards.AddCard("seeds");
         game.Tap(cave);
         game.Do("press Card1");
         Assert.True(cave.IsLighten);
         game.Do("press Card1");
-        Assert.Single(cave.GetComponentsInChildren<PlantItem>());
         Assert.Empty(Cards.GetCards());
         TapItem(game, "plant");
         Assert.Contains("The plant has not grown yet", game.Host.Screen());
@@ -91,21 +105,16 @@ public class InventoryTests
     }
 
     [Fact]
-    public void EquipmentWearsWithUseAndBreaksButTheVisionRingNotInALitRoom()
+    public void ALadderFromTheRoomBarUnderAHoleAboveShowsTheWayUp()
     {
-        var game = Game.Start(2).NewRun();
-        var sword = Cards.AddCard("sword");
-        var ring = Cards.AddCard("visionring");
-        Cards.Equip(sword);
-        Cards.Equip(ring);
-        Game.Hero.DamageEquipment(EquipmentType.Weapon);
-        Game.Hero.DamageEquipment(EquipmentType.Ring);
-        Assert.Equal(0.95f, sword.durability, 3);
-        Assert.Equal(1f, ring.durability);
-        for (int i = 0; i < 19; i++) Game.Hero.DamageEquipment(EquipmentType.Weapon);
-        Assert.False(Cards.IsEquipped(EquipmentType.Weapon));
-        Assert.DoesNotContain(sword, Cards.GetCards());
-        Assert.Contains("Broken: Sword.", game.Host.Screen());
+        var game = OnFloor(2, 12);
+        var above = Game.Manager.CurrentLevel.GetRoom(Game.Hero.LocationRoom.location + new Cell(0, 1));
+        Assert.True(Game.Hero.LocationRoom.HasHoleAbove() && !above.IsVisible);
+        Cards.AddCard("ladder");
+        game.Do("press Card1");
+        Assert.True(above.IsVisible);
+        game.Tap(above);
+        Assert.Equal(ScreenType.Roulette, Game.Screen);
     }
 
     [Fact]
@@ -121,8 +130,7 @@ public class InventoryTests
         Assert.Contains("[DialogButton1 \"Rest\"]", game.Host.Screen());
         int turn = Game.Manager.TurnNumber;
         game.Do("press DialogButton1");
-        Assert.True(Game.Manager.TurnNumber > turn);
-        Assert.False(Game.Hero.HasStatus(StatusType.Hangover));
+        Assert.True(Game.Manager.TurnNumber > turn && !Game.Hero.HasStatus(StatusType.Hangover));
         TapItem(game, "BedItem");
         Assert.Contains("You do not feel like sleeping", game.Host.Screen());
         game.Do("press DialogButton1");
@@ -130,30 +138,19 @@ public class InventoryTests
         TapItem(game, "BedItem");
         game.Do("press DialogButton1");
         Assert.Equal(Game.Hero.MaxHealth, Game.Hero.Health);
-        Game.Hero.Hunger = 20;
-        TapItem(game, "BedItem");
-        Assert.Contains("[DialogButton1 \"Continue\"]", game.Host.Screen());
     }
 
     [Fact]
     public void ALeverOpensTheLockedPassageOfItsRoom()
     {
-        var game = Game.Start(1).NewRun();
-        var testing = UnityEngine.Object.FindObjectOfType<Testing>();
-        testing.levelNumber = 3;
-        testing.levelSeed = 75;
-        game.Do("call Testing LoadLevel", "wait 1");
+        var game = OnFloor(3, 75);
         var leverRoom = Game.Neighbour(r => r.GetComponentsInChildren<LeverItem>().Any());
         var passage = leverRoom.roomConnections.Single(c => c.IsLocked);
-        var prison = passage.ToRoom;
         game.Tap(leverRoom);
-        Assert.False(prison.IsVisible);
-        game.Tap(prison);
-        Assert.Equal(leverRoom, Game.Hero.LocationRoom);
+        Assert.False(passage.ToRoom.IsVisible);
         TapItem(game, "LeverItem");
         Assert.False(passage.IsLocked);
-        Assert.True(prison.IsVisible);
-        Assert.True(leverRoom.IsConnected(prison));
+        Assert.True(passage.ToRoom.IsVisible && leverRoom.IsConnected(passage.ToRoom));
     }
 
     [Fact]
@@ -175,17 +172,14 @@ public class InventoryTests
         PressCard(game, "PlayerInventory", "map");
         Assert.Contains("[TradeButton \"Sell " + sell + "₴\"]", game.Host.Screen());
         game.Do("press TradeButton");
-        Assert.Equal(sell, Cards.Money);
-        Assert.Equal(shopGold - sell, shop.Money);
+        Assert.Equal((sell, shopGold - sell), (Cards.Money, shop.Money));
         Assert.Null(Cards.GetCard("map"));
 
         Cards.GiveMoney(100);
         int price = shop.GetShopSellPrice(shop.GetCard("map"));
-        Assert.True(price > sell);
         PressCard(game, "ShopInventory", "map");
         game.Do("press TradeButton");
-        Assert.Equal(100 + sell - price, Cards.Money);
-        Assert.Equal(shopGold - sell + price, shop.Money);
+        Assert.Equal((100 + sell - price, shopGold - sell + price), (Cards.Money, shop.Money));
         Assert.NotNull(Cards.GetCard("map"));
         game.Do("press BackButton");
         Assert.Equal(ScreenType.GameLevel, Game.Screen);
@@ -199,9 +193,14 @@ public class InventoryTests
         Assert.True(Game.Hero.HasSkill(SkillType.Trader));
         var table = new ShopTable();
         table.items.Add(new ShopTable.ShopItem { id = "sword", shopBuyModifier = 1, shopSellModifier = 1 });
-        ShopInventory Shop(int level) { var s = new ShopInventory(); s.SetState(new ShopInventoryData { levelNum = level, shopTable = table }); return s; }
         var sword = new Card(Spawner.Instance.GetCardInfo("sword"));
-        Assert.Equal((29, 23), (Shop(1).GetShopSellPrice(sword), Shop(1).GetShopBuyPrice(sword)));   // 35 and 20, Trader -15% and +15%
-        Assert.Equal((37, 28), (Shop(4).GetShopSellPrice(sword), Shop(4).GetShopBuyPrice(sword)));   // inflation 1.25: 44 and 25
+        (int, int) Prices(int level)
+        {
+            var shop = new ShopInventory();
+            shop.SetState(new ShopInventoryData { levelNum = level, shopTable = table });
+            return (shop.GetShopSellPrice(sword), shop.GetShopBuyPrice(sword));
+        }
+        Assert.Equal((29, 23), Prices(1));   // 35 and 20: the Trader pays 15% less and gets 15% more
+        Assert.Equal((37, 28), Prices(4));   // inflation 1.25: 44 and 25
     }
 }

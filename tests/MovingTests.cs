@@ -109,4 +109,21 @@ public class MovingTests
         Assert.Equal(RoomType.Treasury, Level.GetRoom(next.location).Type);
         Assert.Null(Game.Hero.inventory.GetCard(RoomType.Treasury));
     }
+
+    [Fact]
+    public void ARoomCardSpentOnLuckRaisesThePickedRoomsOddsForTheNextSpinOnly()
+    {
+        var game = Game.Start(1).NewRun();
+        Game.Hero.inventory.AddCard("room_treasury");
+        game.Tap(Game.Neighbour(r => r.Type == RoomType.Unknown));
+        game.Do("press RoomBar(Clone)#6");
+        Assert.Contains("10% Treasury", game.Host.Screen());
+        game.Do("press UseCardButton", "press DialogButton2");
+
+        Assert.Equal(30f, Game.Manager.roulette.CardsBonusLuck);
+        Assert.Contains("40% Treasury", game.Host.Screen());
+        Assert.Null(Game.Hero.inventory.GetCard(RoomType.Treasury));
+        game.Do("press SpinButton", "wait 8");
+        Assert.Equal(0f, Game.Manager.roulette.CardsBonusLuck);
+    }
 }

@@ -54,7 +54,8 @@ public class SettingsTests
     [Fact]
     public void NextAndPreviousLanguageChangeTheTextsAndTheChoiceIsKept()
     {
-        var game = Game.Start();
+        // Seed 7: the main menu's level holds a shopkeeper and an enemy, whose hidden stats popups cannot fill.
+        var game = Game.Start(7);
         game.Do("press NextLanguageButton", "press NextLanguageButton");
         Assert.Contains("[PlayButton \"Играть\"]", game.Host.Screen());
         Assert.Equal("= Звук", game.Do("call SettingSound/Caption get_text"));
