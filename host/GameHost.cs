@@ -193,7 +193,7 @@ public class GameHost
         if (screen != null) Describe(sb, screen.gameObject, stops, skip);
         foreach (var p in stops)
         {
-            sb.AppendLine((p.GetComponent<UIPopup>() != null ? "popup " + p.name : "dialog") + ":");
+            sb.AppendLine((p.GetComponent<UIPopup>() != null ? "popup " + p.name : p == Dialog()?.gameObject ? "dialog" : "panel " + p.name) + ":");
             Describe(sb, p, stops, skip);
         }
         foreach (var c in consoles)
@@ -256,14 +256,20 @@ public class GameHost
     static UIScreen CurrentScreen() =>
         UnityEngine.Object.FindObjectsOfType<UIScreen>().FirstOrDefault(s => s.GetScreenType() == UIManager.Instance.CurrentScreen);
 
-    // Active popups, then the modal dialog when it is open.
+    // Active popups, open panels (a CanvasGroup but the canvas's own outside every screen, popup and the dialog,
+    // such as the settings), then the modal dialog when it is open.
     static List<GameObject> OpenPopups()
     {
         var list = UnityEngine.Object.FindObjectsOfType<UIPopup>().Select(p => p.gameObject).Distinct().ToList();
-        var dialog = typeof(UIManager).GetField("dialog", Private)?.GetValue(UIManager.Instance) as CanvasGroup;
+        var dialog = Dialog();
+        var outside = list.Concat(UnityEngine.Object.FindObjectsOfType<UIScreen>(true).Select(s => s.gameObject)).Append(dialog?.gameObject).ToList();
+        list.AddRange(UnityEngine.Object.FindObjectsOfType<CanvasGroup>().Select(g => g.gameObject).Distinct()
+            .Where(g => g != UIManager.Instance.gameObject && !outside.Any(o => o != null && Under(g, o))));
         if (dialog != null && dialog.gameObject.activeInHierarchy) list.Add(dialog.gameObject);
         return list;
     }
+
+    static CanvasGroup Dialog() => typeof(UIManager).GetField("dialog", Private)?.GetValue(UIManager.Instance) as CanvasGroup;
 
     // Every scene object in hierarchy order, inactive ones too.
     static IEnumerable<GameObject> All()

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-// Settings, language and purchases: the top-level setting toggles, the language setter and the hero blocker's store button.
+// Settings, language and purchases: the settings panel (its toggles and the language), and the hero blocker's store button.
 public class SettingsTests
 {
     static Game Restart()
@@ -34,15 +34,22 @@ public class SettingsTests
         var game = Game.Start();
         game.Do("press PlayButton");
         Assert.True(Object.FindObjectOfType<BlurOptimized>().enabled);
+        Assert.Contains("not active", game.Host.Execute("toggle SettingFps on"));
+        game.Do("press BackButton", "press OptionsButton");
+        Assert.Contains("panel SettingsPanel:", game.Host.Screen());
         Assert.Contains("not active", game.Host.Execute("toggle SettingScreenMode off"));
         game.Do("toggle SettingBlur off", "toggle SettingFps on", "toggle SettingPowerSave on", "toggle SettingSound off",
             "toggle SettingMusic off", "toggle SettingScaleUI on", "toggle SettingGlowActiveItems off", "toggle SettingLootAnimation off");
+        game.Do("press CloseButton", "press PlayButton");
+        Assert.DoesNotContain("SettingsPanel", game.Host.Screen());
         AssertChanged();
 
         game = Restart();
         game.Do("press PlayButton");
         AssertChanged();
-        game.Do("press StartButton", "press ProceedButton", "wait 6");
+        game.Do("press StartButton", "press ProceedButton", "wait 6", "press MenuButton", "press SettingsButton");
+        Assert.Contains("[SettingFps on]", game.Host.Screen());
+        game.Do("press CloseButton", "press ContinueButton");
         var bed = Object.FindObjectOfType<BedItem>();
         game.Do("wait 1");
         Assert.All(bed.GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(Color.white, r.color));
@@ -56,14 +63,14 @@ public class SettingsTests
     {
         // Seed 7: the main menu's level holds a shopkeeper and an enemy, whose hidden stats popups cannot fill.
         var game = Game.Start(7);
-        game.Do("press NextLanguageButton", "press NextLanguageButton");
+        game.Do("press OptionsButton", "press NextLanguageButton", "press NextLanguageButton");
         Assert.Contains("[PlayButton \"Играть\"]", game.Host.Screen());
         Assert.Equal("= Звук", game.Do("call SettingSound/Caption get_text"));
 
         game = Restart().NewRun();
-        Assert.Equal("= Russian", game.Do("call LanguageSetter/LanguageText get_text"));
+        Assert.Equal("= Russian", game.Do("call SettingsPanel/LanguageText get_text"));
         Assert.Contains("Вы просыпаетесь с головной болью", game.Host.Screen());
-        game.Do("press PreviousLanguageButton");
+        game.Do("press MenuButton", "press SettingsButton", "press PreviousLanguageButton");
         string screen = game.Host.Screen();
         Assert.Contains("console Level: You wake up with a headache", screen);
         Assert.Contains("This is the floor map", screen);

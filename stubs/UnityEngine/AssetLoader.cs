@@ -2,7 +2,8 @@
 // Format. Each *.json file is one object: top-level name → definition. scene*.json hold the scene's objects; every
 // other file holds prefabs and assets. Names are unique over all files. Comments and trailing commas are allowed.
 //   GameObject:  { "$components": { "TypeName": { field: value, ... }, ... },   (added in this order)
-//                  "$children": { "ChildName": { same form } }, "$active": false, "$tag": "MainCamera" }
+//                  "$children": { "ChildName": { same form } }, "$active": false, "$tag": "MainCamera",
+//                  "$parent": "Name" }   (a top-level object placed under the top-level object Name, as Unity's m_Father)
 //   Asset:       { "$type": "TypeName", field: value, ... }   (a ScriptableObject, or e.g. Material)
 // Type names are simple names (the game's own win over namespaced ones). A component type already on the object
 // (Transform, or added by [RequireComponent]) is reused, not added again.
@@ -50,6 +51,7 @@ namespace UnityEngine
             var built = new List<GameObject>();
             var assets = new List<Object>();
             var scene = new List<GameObject>();
+            var parents = new List<(GameObject go, string parent, string where)>();
             foreach (var path in Directory.GetFiles(assetsPath ?? Application.dataPath, "*.json").OrderBy(p => p, StringComparer.Ordinal))
             {
                 string file = Path.GetFileName(path);
@@ -74,7 +76,14 @@ namespace UnityEngine
                     var go = Build(p.Name, p.Value, null, where, built);
                     named[p.Name] = go;
                     if (file.StartsWith("scene")) scene.Add(go);
+                    if (p.Value.TryGetProperty("$parent", out var pn)) parents.Add((go, pn.GetString(), where));
                 }
+            }
+            foreach (var (go, parent, where) in parents)
+            {
+                if (!named.TryGetValue(parent, out var po) || !(po is GameObject pgo)) { Error(where, "no top-level object named " + parent); continue; }
+                go.transform.SetParent(pgo.transform, false);
+                scene.Remove(go);
             }
             foreach (var (target, def, where) in pending) SetFields(target, def, where);
             foreach (var go in built)
@@ -115,6 +124,7 @@ namespace UnityEngine
                         break;
                     case "$active": go.SetActive(p.Value.GetBoolean()); break;
                     case "$tag": go.tag = p.Value.GetString(); break;
+                    case "$parent": break;
                     default: Error(where, "unknown key " + p.Name); break;
                 }
             return go;
