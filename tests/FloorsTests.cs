@@ -114,6 +114,9 @@ public class FloorsTests
         game.Do("press CloseButton");
         Assert.Equal(ScreenType.MainMenu, Game.Screen);
         Assert.DoesNotContain("ContinueButton", game.Host.Screen());
+        // The menu's own background level, not the dead run's floor 1.
+        Assert.True(Game.Hero == null);
+        game.Do("call Level get_childCount");
     }
 
     [Fact]
@@ -140,7 +143,7 @@ public class FloorsTests
         Assert.DoesNotContain("GameMenuPopup", game.Host.Screen());
 
         // Save and quit, then back in: Cancel still opens the menu.
-        game.Do("press MenuButton", "press SaveAndQuitButton", "press ContinueButton", "key Cancel");
+        game.Do("press MenuButton", "press SaveAndQuitButton", "call Level get_childCount", "press ContinueButton", "key Cancel");
         Assert.Contains("popup GameMenuPopup", game.Host.Screen());
         game.Do("key Cancel");
 
