@@ -159,7 +159,8 @@ public class GameHost
         var toggle = Find<Toggle>(t[0], out string why);
         if (toggle == null) return why;
         if (!toggle.IsInteractable()) return "error: Toggle " + t[0] + " is not interactable";
-        Engine.Later(() => toggle.isOn = t[1] == "on");
+        // As a user's click: a group that allows no switch-off keeps its toggle on.
+        Engine.Later(() => { if (toggle.isOn != (t[1] == "on")) toggle.OnPointerClick(null); });
         return "";
     }
 

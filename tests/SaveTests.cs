@@ -28,6 +28,8 @@ public class SaveTests
         game.Do("press PlayButton");
         Assert.Contains("Monk", game.Host.Screen());
         Assert.Contains("enemies are 20% weaker", game.Host.Screen());
+        game.Do("toggle CasualToggle off");   // the group keeps one difficulty on
+        Assert.Contains("[CasualToggle on] [RegularToggle off]", game.Host.Screen());
         game.Do("press PrevHeroButton");   // before the first: the last hero
         Assert.Contains("Fatty | Big and tough", game.Host.Screen());
         Assert.DoesNotContain("ExtremeToggle", game.Host.Screen());
