@@ -89,8 +89,6 @@ public class OnlineTests
             game.Do("type EmailInput not-an-address");
             Assert.Contains("texts: Invalid email", game.Host.Screen());
             game.Do("press SubmitButton", "type EmailInput bob@example.org");
-            for (var clock = Stopwatch.StartNew(); !game.Host.Screen().Contains("Done.") && clock.Elapsed.TotalSeconds < 20;)
-                game.Do("wait 0.1");
             Assert.Contains("texts: Done. Thank you!", game.Host.Screen());
             Assert.Equal("bob@example.org", File.ReadAllText(list).Trim());
             game.Do("press SubmitButton");

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Networking's UnityWebRequest: real HTTP through HttpClient; the setting WEB_REQUEST_BASE_URL, when set, replaces scheme, host and port.
+// Stands in for UnityEngine.Networking's UnityWebRequest: real HTTP through HttpClient, the exchange done before SendWebRequest returns (a yield on it resumes on the next frame of virtual time); the setting WEB_REQUEST_BASE_URL, when set, replaces scheme, host and port.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -81,7 +81,7 @@ namespace UnityEngine.Networking
                     error = e is HttpRequestException ? "Cannot connect to destination host" : e.Message;
                 }
                 operation.Finish();
-            });
+            }).Wait();
             return operation;
         }
 
