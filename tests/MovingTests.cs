@@ -18,7 +18,12 @@ public class MovingTests
     [Fact]
     public void TappingAConnectedRoomMovesTheHeroAndPassesATurn()
     {
-        var game = Game.Start(1).NewRun();
+        var game = Game.Start(1);
+        game.Do("press PlayButton", "press StartButton", "press ProceedButton", "wait 1");
+        // The intro hides the interface: its buttons answer again once it has ended.
+        Assert.Contains("not interactable", game.Host.Execute("press WaitButton"));
+        Assert.Contains("not interactable", game.Host.Execute("press InventoryButton"));
+        game.Do("wait 5");
         var start = Game.Hero.LocationRoom;
         var next = RevealNextRoom(game);
         int turn = Game.Manager.TurnNumber;
