@@ -47,11 +47,11 @@ public struct Cell : IEquatable<Cell>
 
     public override bool Equals(object obj)
     {
-        return obj is Cell other && this == other;
+        return obj != null && obj.GetType() == typeof(Cell) && this == (Cell)obj;
     }
 
     public override int GetHashCode()
     {
-        return HashCode.Combine(x, y);
+        return x * 397 + y;
     }
 }

@@ -326,7 +326,9 @@ public class InventoryClickHandler : MonoBehaviour, IMultilingual
         // Consumables that apply around a room, or not for the level, get no Use button here.
         if (clickedCard.Card.cardInfo.Type == CardType.Consumable
             && clickedCard.Card.cardInfo.ForLevel
-            && ((ConsumableCardInfo) clickedCard.Card.cardInfo).consumableType is not (ConsumableType.Torch or ConsumableType.Ladder or ConsumableType.Seeds))
+            && ((ConsumableCardInfo) clickedCard.Card.cardInfo).consumableType != ConsumableType.Torch
+            && ((ConsumableCardInfo) clickedCard.Card.cardInfo).consumableType != ConsumableType.Ladder
+            && ((ConsumableCardInfo) clickedCard.Card.cardInfo).consumableType != ConsumableType.Seeds)
         {
             button2Text.text = LocalizationManager.GetTranslation("INVENTORY_USE_CARD");
             button2.onClick.RemoveAllListeners();

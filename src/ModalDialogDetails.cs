@@ -25,8 +25,9 @@ public class ModalDialogDetails
     }
 
     public ModalDialogDetails(string question, EventButtonDetails button1Details, bool isFadingIn, bool isFadingOut)
-        : this(question, button1Details)
     {
+        this.question = question;
+        this.button1Details = button1Details;
         this.isFadingIn = isFadingIn;
         this.isFadingOut = isFadingOut;
     }

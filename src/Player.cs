@@ -55,10 +55,12 @@ public class Player : Character
     private int lastSleepTurn;
     private bool isAlreadyDead;
     private float specialRolls;
+    private TargetType target = TargetType.Body;
+    private RoomType firstRolledRoom = RoomType.Unknown;
 
-    public TargetType Target { get; set; } = TargetType.Body;
+    public TargetType Target { get { return target; } set { target = value; } }
 
-    public RoomType FirstRolledRoom { get; set; } = RoomType.Unknown;
+    public RoomType FirstRolledRoom { get { return firstRolledRoom; } set { firstRolledRoom = value; } }
 
     public float BonusCardsLuck { get; set; }
 
@@ -73,7 +75,10 @@ public class Player : Character
         specialRolls = maxRolls;
     }
 
-    public override IData GetState() => data;
+    public override IData GetState()
+    {
+        return data;
+    }
 
     /// <summary>
     /// Everything is restored before Init, because moving into the saved room may start a battle
@@ -84,7 +89,7 @@ public class Player : Character
     {
         data = (PlayerData)_data;
 
-        inventory ??= new PlayerInventory(OnInventoryChanged, this);
+        if (inventory == null) inventory = new PlayerInventory(OnInventoryChanged, this);
         inventory.SetState(data.inventory);
 
         damage = data.damage;
@@ -480,7 +485,7 @@ public class Player : Character
         }
     }
 
-    public float SpecialRolls { get => specialRolls; set => specialRolls = value; }
+    public float SpecialRolls { get { return specialRolls; } set { specialRolls = value; } }
 
     public float MaxRolls => maxRolls;
 

@@ -304,13 +304,14 @@ public class Room : MonoBehaviour, ISerializable
     {
         foreach (Item item in items)
         {
-            if (item is LeverItem lever && !lever.IsBinded)
+            LeverItem lever = item as LeverItem;
+            if (lever != null && !lever.IsBinded)
             {
                 lever.Init(connection, isLocked);
                 return;
             }
         }
-        ((LeverItem)SpawnItem(PrefabManager.Instance.itemPrefabs.Find(item => item is LeverItem))).Init(connection, isLocked);
+        ((LeverItem)SpawnItem(PrefabManager.Instance.itemPrefabs.Find(item => item as LeverItem != null))).Init(connection, isLocked);
     }
 
     #endregion
@@ -414,7 +415,8 @@ public class Room : MonoBehaviour, ISerializable
     private void GenerateItem(Item prefab, int levelNumber)
     {
         Item item = SpawnItem(prefab);
-        if (item is LootItem loot && Random.Range(0, 100) < loot.SpawnLootChance(levelNumber))
+        LootItem loot = item as LootItem;
+        if (loot != null && Random.Range(0, 100) < loot.SpawnLootChance(levelNumber))
         {
             loot.EmptyItem();
         }

@@ -14,7 +14,7 @@ using UnityEngine;
 public static class SaveLoad
 {
     // Fields mode for [Serializable] types; types with no parameterless constructor are made without one.
-    class FieldsResolver : DefaultContractResolver
+    private class FieldsResolver : DefaultContractResolver
     {
         public FieldsResolver()
         {
@@ -30,7 +30,7 @@ public static class SaveLoad
         }
     }
 
-    static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+    static JsonSerializerSettings settings = new JsonSerializerSettings
     {
         ContractResolver = new FieldsResolver(),
         TypeNameHandling = TypeNameHandling.Auto,
@@ -62,13 +62,23 @@ public static class SaveLoad
     }
 
     // Null when the file is missing or cannot be read.
-    static T Read<T>(string path) where T : class
+    static object Read(string path, Type type)
     {
         try
         {
-            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path), settings);
+            return JsonConvert.DeserializeObject(File.ReadAllText(path), type, settings);
         }
-        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is JsonException)
+        catch (IOException e)
+        {
+            Debug.Log("Could not read " + path + ": " + e.Message);
+            return null;
+        }
+        catch (UnauthorizedAccessException e)
+        {
+            Debug.Log("Could not read " + path + ": " + e.Message);
+            return null;
+        }
+        catch (JsonException e)
         {
             Debug.Log("Could not read " + path + ": " + e.Message);
             return null;
@@ -93,7 +103,7 @@ public static class SaveLoad
 
     public static GameData Load(bool isDailyChallenge)
     {
-        return Read<GameData>(GamePath(isDailyChallenge));
+        return (GameData)Read(GamePath(isDailyChallenge), typeof(GameData));
     }
 
     public static void Delete(bool isDailyChallenge)
@@ -113,7 +123,7 @@ public static class SaveLoad
 
     public static RecordsData LoadRecords(Difficulty difficulty)
     {
-        return Read<RecordsData>(RecordsPath(difficulty));
+        return (RecordsData)Read(RecordsPath(difficulty), typeof(RecordsData));
     }
 
     /// <summary>
@@ -128,7 +138,7 @@ public static class SaveLoad
 
     public static EventsData LoadEvents(string name)
     {
-        return Read<EventsData>(EventsPath(name));
+        return (EventsData)Read(EventsPath(name), typeof(EventsData));
     }
 
     public static void DeleteEventsData(string name)

@@ -444,7 +444,7 @@ public class UIManager : MonoBehaviour, ISerializable {
 
 		// Hidden screens and popups too, so they show the new language when they open. A hidden stats
 		// popup fills itself when shown, and a shopkeeper's (whose stats throw) never is.
-		foreach (IMultilingual multilingual in FindObjectsOfType<MonoBehaviour>(true).Where(m => m.gameObject.activeInHierarchy || !(m is StatsPopup)).OfType<IMultilingual>()) {
+		foreach (IMultilingual multilingual in FindObjectsOfType<MonoBehaviour>(true).Where(m => m.gameObject.activeInHierarchy || m as StatsPopup == null).OfType<IMultilingual>()) {
 			multilingual.UpdateLanguage();
 		}
 		foreach (SettingController setting in settings) {
