@@ -347,8 +347,7 @@ public abstract class Character : MonoBehaviour, ISerializable
     }
 
     /// <summary>
-    /// Subscribes to the level turn event on every call, so calling Init more than once on the same
-    /// character adds the handler again.
+    /// Subscribes to the level turn event once, however often Init is called on the same character.
     /// </summary>
     public virtual void Init(Room targetRoom, Direction orientation, bool resetStats = false)
     {
@@ -357,6 +356,7 @@ public abstract class Character : MonoBehaviour, ISerializable
             InitSkills();
         }
 
+        GameManager.Instance.onLevelTurnWasMade -= OnLevelTurn;
         GameManager.Instance.onLevelTurnWasMade += OnLevelTurn;
 
         IsDead = false;

@@ -136,5 +136,7 @@ public class AroundTests
         Assert.NotEqual(seeded, Layout());
         Assert.Equal(ScreenType.GameLevel, Game.Screen);
         Assert.Equal(RoomType.Start, Game.Hero.LocationRoom.Type);
+        game.Do("press WaitButton");
+        Assert.Equal(Game.Hero.MaxHunger - Game.Manager.FoodConsumtion, Game.Hero.Hunger); // hunger falls once a turn
     }
 }
