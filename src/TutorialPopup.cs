@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Tutorial hint box. Its text comes from the current slide, shown again on a language change.
+/// Tutorial hint box. Its text comes from the current slide rather than from UpdateData or
+/// UpdateLanguage.
 /// </summary>
 public class TutorialPopup : UIPopup {
 
@@ -20,9 +21,7 @@ public class TutorialPopup : UIPopup {
 	
 	public override void UpdateData() {}
 
-	public override void UpdateLanguage() {
-		Refresh();
-	}
+	public override void UpdateLanguage() {}
 
 	public bool IsActive {
 		get {

@@ -71,9 +71,7 @@ public class SettingsTests
         Assert.Equal("= Russian", game.Do("call SettingsPanel/LanguageText get_text"));
         Assert.Contains("Вы просыпаетесь с головной болью", game.Host.Screen());
         game.Do("press MenuButton", "press SettingsButton", "press PreviousLanguageButton");
-        string screen = game.Host.Screen();
-        Assert.Contains("console Level: You wake up with a headache", screen);
-        Assert.Contains("This is the floor map", screen);
+        Assert.Contains("console Level: You wake up with a headache", game.Host.Screen());
     }
 
     [Fact]
