@@ -53,18 +53,6 @@ public class BattleTests
     }
 
     [Fact]
-    public void LosingABattleEndsTheRun()
-    {
-        var game = NextToTheRat();
-        Game.Hero.Health = 1;
-        game.Do("tap 4 4");
-        for (int i = 0; i < 10 && !Game.Hero.IsDead; i++) HeroTurn(game, "tap Rat");
-        game.Do("wait 5");
-        Assert.True(Game.Hero.IsDead);
-        Assert.Equal(ScreenType.GameOver, Game.Screen);
-    }
-
-    [Fact]
     public void TheHerosOwnBleedingIsBadNewsInTheBattleConsole()
     {
         var game = NextToTheRat();

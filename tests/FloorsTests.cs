@@ -107,6 +107,7 @@ public class FloorsTests
         int score = Game.Manager.GetScore();
         Game.Hero.Health = 5;
         game.Do("call Testing GiveStatus", "press WaitButton", "wait 3");
+        Assert.True(Game.Hero.IsDead);
         Assert.Equal(ScreenType.GameOver, Game.Screen);
         Assert.Contains("Game over | Monk, level 1 | Score: | " + score + " | Difficulty: | Casual | Floor: | I | Turns: | 2", game.Host.Screen());
         Assert.Equal(score, SaveLoad.LoadRecords(Difficulty.Casual).data.Single().score);
@@ -141,11 +142,6 @@ public class FloorsTests
         Assert.Contains("popup GameMenuPopup", game.Host.Screen());
         game.Do("key Cancel");
         Assert.DoesNotContain("GameMenuPopup", game.Host.Screen());
-
-        // Save and quit, then back in: Cancel still opens the menu.
-        game.Do("press MenuButton", "press SaveAndQuitButton", "call Level get_childCount", "press ContinueButton", "key Cancel");
-        Assert.Contains("popup GameMenuPopup", game.Host.Screen());
-        game.Do("key Cancel");
 
         var enemyRoom = Level.GetRooms(RoomType.Empty, true).First(r => r.HasEnemy);
         Game.Hero.Move(enemyRoom, true);

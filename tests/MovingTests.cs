@@ -11,7 +11,10 @@ public class MovingTests
     {
         var next = Game.Neighbour(r => r.Type == RoomType.Unknown);
         game.Tap(next);
+        Assert.Equal(ScreenType.Roulette, Game.Screen);
         game.Do("press RoomBar(Clone)", "press SpinButton", "wait 8");
+        Assert.Equal(ScreenType.GameLevel, Game.Screen);
+        Assert.NotEqual(RoomType.Unknown, Level.GetRoom(next.location).Type);
         return Level.GetRoom(next.location);
     }
 
@@ -24,7 +27,11 @@ public class MovingTests
         Assert.Contains("not interactable", game.Host.Execute("press WaitButton"));
         Assert.Contains("not interactable", game.Host.Execute("press InventoryButton"));
         game.Do("wait 5");
+        Assert.Equal(ScreenType.GameLevel, Game.Screen);
+        Assert.Equal(1, Game.Manager.CurrentLevel.Number);
+        Assert.Contains("You wake up with a headache", game.Host.Screen());
         var start = Game.Hero.LocationRoom;
+        Assert.Equal(RoomType.Start, start.Type);
         var next = RevealNextRoom(game);
         int turn = Game.Manager.TurnNumber;
         float hunger = Game.Hero.Hunger;

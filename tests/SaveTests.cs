@@ -80,11 +80,14 @@ public class SaveTests
         var game = Game.Start().NewRun();
         game.Do("press MenuButton", "press SaveAndQuitButton");
         Assert.Equal(ScreenType.MainMenu, Game.Screen);
+        game.Do("call Level get_childCount");   // the menu's own background level, not the run's floor 1
         game.Do("press PlayButton", "press DialogButton2");   // no: the save stays
         Assert.Equal(ScreenType.MainMenu, Game.Screen);
         game.Do("press ContinueButton");
         Assert.Equal(ScreenType.GameLevel, Game.Screen);
         Assert.Equal(RoomType.Start, Game.Hero.LocationRoom.Type);
+        game.Do("key Cancel");   // back in, Cancel still opens the game menu
+        Assert.Contains("popup GameMenuPopup", game.Host.Screen());
     }
 
     [Fact]
