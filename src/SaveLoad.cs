@@ -62,11 +62,11 @@ public static class SaveLoad
     }
 
     // Null when the file is missing or cannot be read.
-    static object Read(string path, Type type)
+    static T Read<T>(string path) where T : class
     {
         try
         {
-            return JsonConvert.DeserializeObject(File.ReadAllText(path), type, settings);
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path), settings);
         }
         catch (IOException e)
         {
@@ -103,7 +103,7 @@ public static class SaveLoad
 
     public static GameData Load(bool isDailyChallenge)
     {
-        return (GameData)Read(GamePath(isDailyChallenge), typeof(GameData));
+        return Read<GameData>(GamePath(isDailyChallenge));
     }
 
     public static void Delete(bool isDailyChallenge)
@@ -123,7 +123,7 @@ public static class SaveLoad
 
     public static RecordsData LoadRecords(Difficulty difficulty)
     {
-        return (RecordsData)Read(RecordsPath(difficulty), typeof(RecordsData));
+        return Read<RecordsData>(RecordsPath(difficulty));
     }
 
     /// <summary>
@@ -138,7 +138,7 @@ public static class SaveLoad
 
     public static EventsData LoadEvents(string name)
     {
-        return (EventsData)Read(EventsPath(name), typeof(EventsData));
+        return Read<EventsData>(EventsPath(name));
     }
 
     public static void DeleteEventsData(string name)
