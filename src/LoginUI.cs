@@ -47,7 +47,11 @@ public class LoginUI : MonoBehaviour
             contentHolder.SetActive(false);
             messageText.enabled = true;
             messageText.text = LocalizationManager.GetTranslation("MESSAGE_LOGGING_IN");
-            TryLogin(PlayerPrefs.GetString("LOGIN"), PlayerPrefs.GetString("PASSWORD"));
+            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest
+            {
+                CustomId = PlayerPrefs.GetString("LOGIN_ID"),
+                CreateAccount = false
+            }, OnLogin, OnFailLogin);
             return;
         }
 
@@ -108,7 +112,6 @@ public class LoginUI : MonoBehaviour
         signupButton.interactable = false;
         
         PlayerPrefs.SetString("LOGIN", loginNicknameInput.text);
-        PlayerPrefs.SetString("PASSWORD", loginPasswordInput.text);
         TryLogin(loginNicknameInput.text, loginPasswordInput.text);
     }
     
@@ -139,7 +142,6 @@ public class LoginUI : MonoBehaviour
         signupButton.interactable = false;
         
         PlayerPrefs.SetString("LOGIN", signupNicknameInput.text);
-        PlayerPrefs.SetString("PASSWORD", signupPasswordInput.text);
         TrySignup(signupNicknameInput.text, signupPasswordInput.text);
     }
     
@@ -177,6 +179,7 @@ public class LoginUI : MonoBehaviour
     private void OnLogin()
     {
         onLoginCallback();
+        RememberLogin();
         googlePlayGamesLoginButton.gameObject.SetActive(false);
         PlayerPrefs.SetInt("IS_LOGGED_IN", 1);
         loginButton.interactable = true;
@@ -212,6 +215,7 @@ public class LoginUI : MonoBehaviour
     private void OnRegister(RegisterPlayFabUserResult result)
     {
         onLoginCallback();
+        RememberLogin();
         PlayerPrefs.SetInt("IS_LOGGED_IN", 1);
         loginButton.interactable = true;
         signupButton.interactable = true;
@@ -222,6 +226,24 @@ public class LoginUI : MonoBehaviour
         messageText.text = string.Format(LocalizationManager.GetTranslation("MESSAGE_LOGIN_WELCOME"), PlayerPrefs.GetString("LOGIN"));
         
         RequestStartDailyChallenge();
+    }
+
+    /// <summary>
+    /// The next start logs in with this install's own ID, linked to the account, so the password
+    /// itself is never kept on the device.
+    /// </summary>
+    private void RememberLogin()
+    {
+        PlayerPrefs.DeleteKey("PASSWORD");
+        if (!PlayerPrefs.HasKey("LOGIN_ID"))
+        {
+            PlayerPrefs.SetString("LOGIN_ID", Guid.NewGuid().ToString("N"));
+        }
+        PlayFabClientAPI.LinkCustomID(new LinkCustomIDRequest
+        {
+            CustomId = PlayerPrefs.GetString("LOGIN_ID"),
+            ForceLink = true
+        }, null, null);
     }
 
     private void RequestStartDailyChallenge()

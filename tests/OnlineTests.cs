@@ -32,6 +32,7 @@ public class OnlineTests
         Assert.Contains("The passwords do not match.", SignUp(game, "alice", "secret1", "secret2"));
         Assert.Contains("The password is too short.", SignUp(game, "alice", "abc", "abc"));
         Assert.Contains("Welcome, alice!", SignUp(game, "alice", "secret1", "secret1"));
+        Assert.False(UnityEngine.PlayerPrefs.HasKey("PASSWORD"));
 
         game = Restart();
         game.Do("press DailyChallengeButton", "wait 1");
@@ -59,16 +60,20 @@ public class OnlineTests
         var game = Game.Start();
         game.Do("press DailyChallengeButton", "wait 1");
         SignUp(game, "alice", "secret1", "secret1");
-        UnityEngine.PlayerPrefs.SetString("PASSWORD", "secret9");
+        UnityEngine.PlayerPrefs.SetString("LOGIN_ID", "unlinked");
 
         game = Restart();
         game.Do("press DailyChallengeButton", "wait 1");
-        Assert.Contains("Invalid username or password", game.Host.Screen());
+        Assert.Contains("User not found", game.Host.Screen());
         Assert.Equal(2, ActiveTables);
         Assert.Contains("Username not available", SignUp(game, "Alice", "secret2", "secret2"));
         game.Do("toggle LoginTab on", "type LoginNicknameInput alice", "type LoginPasswordInput secret9", "press LoginButton", "wait 1");
         Assert.Contains("Invalid username or password", game.Host.Screen());
         game.Do("type LoginPasswordInput secret1", "press LoginButton", "wait 1");
+        Assert.Contains("Welcome, alice!", game.Host.Screen());
+
+        game = Restart();
+        game.Do("press DailyChallengeButton", "wait 1");
         Assert.Contains("Welcome, alice!", game.Host.Screen());
     }
 

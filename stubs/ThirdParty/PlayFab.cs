@@ -112,6 +112,20 @@ namespace PlayFab
             });
         }
 
+        // A custom ID belongs to one account; ForceLink takes it from the account that holds it.
+        public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            Call(resultCallback, errorCallback, true, (accounts, me) =>
+            {
+                var owner = accounts.Find(a => a.CustomIds.Contains(request.CustomId));
+                if (owner != null && owner != me && request.ForceLink != true)
+                    return new PlayFabError("LinkedIdentifierAlreadyClaimed", "Custom ID is already linked to another account");
+                if (owner != null) owner.CustomIds.Remove(request.CustomId);
+                me.CustomIds.Add(request.CustomId);
+                return new LinkCustomIDResult();
+            });
+        }
+
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
             Call(resultCallback, errorCallback, true, (accounts, me) =>

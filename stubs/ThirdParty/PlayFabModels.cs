@@ -9,6 +9,10 @@ namespace PlayFab.ClientModels
 
     public class LoginResult { public string PlayFabId; }
 
+    public class LinkCustomIDRequest { public string CustomId; public bool? ForceLink; }
+
+    public class LinkCustomIDResult { }
+
     public class RegisterPlayFabUserRequest { public string Username, DisplayName, Password, TitleId; public bool? RequireBothUsernameAndEmail; }
 
     public class RegisterPlayFabUserResult { }

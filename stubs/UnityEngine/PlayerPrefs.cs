@@ -32,6 +32,8 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value; Save(); }
 
+        public static void DeleteKey(string key) { Remove(key); Save(); }
+
         static void Remove(string key) { S.ints.Remove(key); S.strings.Remove(key); }
     }
 }
