@@ -438,11 +438,13 @@ public class CameraBehavior : MonoBehaviour
 
     private void ZoomIn() // increase zoom value by 1 and apply it
     {
+        CalculateCameraSizes();
         SetZoomIndex(Mathf.Clamp(zoomValue + 1, 0, ZoomLevelsNum - 1));
     }
 
     private void ZoomOut() // decrease zoom value by 1 and apply it
     {
+        CalculateCameraSizes();
         SetZoomIndex(Mathf.Clamp(zoomValue - 1, 0, ZoomLevelsNum - 1));
     }
 
@@ -452,6 +454,7 @@ public class CameraBehavior : MonoBehaviour
     private void FinishZoom()
     {
         // When a pinch ends, the free size snaps to the nearest pixel-perfect size.
+        CalculateCameraSizes();
         SetZoomIndex(Utility.FindClosestNumberIndexInList(cameraSizes, cameraComponent.orthographicSize), true, 0.2f);
     }
 
@@ -538,6 +541,10 @@ public class CameraBehavior : MonoBehaviour
         if (!softZoom)
         {
             cameraComponent.orthographicSize = cameraSize;
+            if (callback != null)
+            {
+                callback();
+            }
         }
         else
         {

@@ -118,6 +118,7 @@ public class EmailSubscription : MonoBehaviour
             ToggleBlock(true, www.error);
             Debug.Log("Subscribe error: " + www.error);
         }
+        www.Dispose();
     }
 
     private UnityWebRequest BuildWWW(string email)

@@ -20,9 +20,9 @@ public class LanguageSetter : MonoBehaviour
 
 	private void Init () {
 		supportedLanguages = UIManager.Instance.supportedLanguages;
-		// A saved code no longer in the list makes GetLanguage return null and the name lookup
-		// throw.
-		SelectLanguage(Utility.GetStringPlayerPrefs("LANGUAGE", "auto"));
+		// A saved code no longer in the list falls back to auto.
+		string code = Utility.GetStringPlayerPrefs("LANGUAGE", "auto");
+		SelectLanguage(supportedLanguages.GetLanguage(code) == null ? "auto" : code);
 	}
 
 	/// <summary>

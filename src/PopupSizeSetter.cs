@@ -20,5 +20,6 @@ public class PopupSizeSetter : MonoBehaviour {
 		foreach (RectTransform rect in childTransforms) {
 			minHeight = Mathf.Max(minHeight, rect.sizeDelta.y);
 		}
+		layout.minHeight = minHeight;
 	}
 }

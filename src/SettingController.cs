@@ -39,8 +39,9 @@ public class SettingController : MonoBehaviour {
 
     public bool SettingActive {
         get {
-            // Blocked or developer-only settings always report inactive, whatever value is stored.
-            if (blockedOnPC) {
+            // Settings blocked on this platform or developer-only always report inactive, whatever
+            // value is stored.
+            if (Application.isMobilePlatform ? blockedOnMobile : blockedOnPC) {
                 return false;
             }
             if (devOnly) {
@@ -55,8 +56,8 @@ public class SettingController : MonoBehaviour {
     }
 
     public void UpdateUI() {
-        // blockedOnMobile is not checked here; only blockedOnPC and devOnly hide the entry.
-        gameObject.SetActive(!blockedOnPC);
+        // blockedOnMobile hides the entry on mobile, blockedOnPC elsewhere, devOnly everywhere.
+        gameObject.SetActive(!(Application.isMobilePlatform ? blockedOnMobile : blockedOnPC));
 
         if (devOnly) {
             gameObject.SetActive(false);

@@ -62,6 +62,9 @@ public static class SoundManager
 				GameManager.Instance.ambientSource.Stop();
 				break;
 			case SoundType.Music:
+				// The stopped music is no longer current, and its playlist timer no longer runs.
+				currentMusicSound = null;
+				GameManager.Instance.StopDelayMusicPlaylist();
 				GameManager.Instance.musicSource.Stop();
 				break;
 			case SoundType.SFX:

@@ -13,7 +13,7 @@ public class UIDiagram : MonoBehaviour
 
 	/// <summary>
 	/// Bars scale to the largest value: with max 10 and maxHeight 200, a value of 5 gives height
-	/// 100 and half the yellow saturation. If every value is 0, the division is 0/0.
+	/// 100 and half the yellow saturation. max starts at 1, so all-zero values give empty bars.
 	/// </summary>
 	public void Init(int[] values, string[] columnNames = null, string valuesPostfix = "")
 	{
@@ -25,7 +25,7 @@ public class UIDiagram : MonoBehaviour
 		// Resizes the pool so there is exactly one element per value before the elements are
 		// indexed.
 		Utility.NormalizeItemsPool<DiagramElement>(ref diagramElements, PrefabManager.Instance.diagramElementPrefab, transform, values.Length);
-		int max = 0;
+		int max = 1;
 		int k;
 
 		for (int j = 0; j < values.Length; j++)
@@ -61,7 +61,7 @@ public class UIDiagram : MonoBehaviour
 		}
 
 		Utility.NormalizeItemsPool<DiagramElement>(ref diagramElements, PrefabManager.Instance.diagramElementPrefab, transform, values.Count);
-		int max = 0;
+		int max = 1;
 		int k;
 
 		foreach (var v in values)

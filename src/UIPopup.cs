@@ -26,6 +26,11 @@ public abstract class UIPopup : MonoBehaviour, IMultilingual {
 	/// </summary>
 	public static int activePopupsNum = 0;
 
+	/// <summary>
+	/// True from the start of a fading hide until the popup is shown again: its hide is counted.
+	/// </summary>
+	bool isFadingOut;
+
 	public abstract void UpdateLanguage();
 
 	public abstract void UpdateData();
@@ -52,6 +57,7 @@ public abstract class UIPopup : MonoBehaviour, IMultilingual {
 				canvasGroup.alpha = 1f;
 			}
 			gameObject.SetActive(true);
+			isFadingOut = false;
 			if (allowHide) {
 				activePopupsNum++;
 			}
@@ -66,10 +72,11 @@ public abstract class UIPopup : MonoBehaviour, IMultilingual {
 				gameObject.SetActive(false);
 			}
 			// The count drops as soon as a fade-out starts, before OnFadeOut deactivates the
-			// object.
-			if (allowHide) {
+			// object, and only once for a popup hidden again while it fades.
+			if (allowHide && !isFadingOut) {
 				activePopupsNum--;
 			}
+			isFadingOut = gameObject.activeSelf;
 		}
 	}
 

@@ -110,6 +110,8 @@ public class FloorsTests
         Assert.True(Game.Hero.IsDead);
         Assert.Equal(ScreenType.GameOver, Game.Screen);
         Assert.Contains("Game over | Monk, level 1 | Score: | " + score + " | Difficulty: | Casual | Floor: | I | Turns: | 2", game.Host.Screen());
+        // Nothing gathered: the charts' bars are empty, not NaN.
+        Assert.All(Object.FindObjectsOfType<DiagramElement>().SelectMany(d => d.GetComponentsInChildren<UnityEngine.UI.Image>()), i => Assert.False(float.IsNaN(i.color.g)));
         Assert.Equal(score, SaveLoad.LoadRecords(Difficulty.Casual).data.Single().score);
         Assert.False(SaveLoad.SaveExists);
         game.Do("press CloseButton");
@@ -133,6 +135,18 @@ public class FloorsTests
         Assert.True(camera.orthographicSize > size);
         game.Do("key Horizontal 1", "key Vertical 1");
         Assert.True(camera.transform.position.x > position.x && camera.transform.position.y > position.y);
+        // The most zoomed-in of 1080 pixels' four sizes, then a window of 720 has three.
+        game.Do("key Zoom in", "key Zoom in", "key Zoom in");
+        Screen.SetResolution(1280, 720, false);
+        try
+        {
+            game.Do("key Zoom in");
+            Assert.Equal(120, camera.orthographicSize);
+        }
+        finally
+        {
+            Screen.SetResolution(1920, 1080, false);
+        }
 
         game.Do("press CharacterButton");
         Assert.Contains("popup PlayerStatsPopup:\n  texts: Monk, level 1 | Health: | 100 / 100", game.Host.Screen().Replace("\r", ""));

@@ -72,6 +72,11 @@ public class SettingsTests
         Assert.Contains("Вы просыпаетесь с головной болью", game.Host.Screen());
         game.Do("press MenuButton", "press SettingsButton", "press PreviousLanguageButton");
         Assert.Contains("console Level: You wake up with a headache", game.Host.Screen());
+
+        // A saved language that is no longer offered: auto.
+        PlayerPrefs.SetString("LANGUAGE", "xx");
+        game = Restart();
+        Assert.StartsWith("= Auto - ", game.Do("call SettingsPanel/LanguageText get_text"));
     }
 
     [Fact]

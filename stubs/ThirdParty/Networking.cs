@@ -32,7 +32,7 @@ namespace UnityEngine.Networking
         internal void Finish() { isDone = true; }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbPOST = "POST";
 
@@ -52,6 +52,9 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+        // Releases the request and its handlers; neither is used afterwards.
+        public void Dispose() { uploadHandler = null; downloadHandler = null; headers.Clear(); }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

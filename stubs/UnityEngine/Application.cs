@@ -37,6 +37,9 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
+        // The start runs on a desktop.
+        public static bool isMobilePlatform => false;
+
         // From the current UI culture; Unknown when it names no Unity language.
         public static SystemLanguage systemLanguage
         {

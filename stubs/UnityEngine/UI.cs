@@ -148,6 +148,7 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
+        public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
         public float preferredHeight { get; set; } = -1;
     }
