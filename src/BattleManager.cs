@@ -303,8 +303,9 @@ public class BattleManager : MonoBehaviour, ISerializable
                 }, actionLength);
             }
         }
-        // Set after queueing, even if the battle ended, and cleared again when the action is made.
-        preTurnIsMade = true; // prevents turns being prepared again if game is saved and restored while the battle still ongooing
+        // Set after queueing unless the battle ended (ResetBattle cleared it for the next battle),
+        // and cleared again when the action is made.
+        preTurnIsMade = IsBattleActive; // prevents turns being prepared again if game is saved and restored while the battle still ongooing
     }
 
     /// <summary>
@@ -338,7 +339,7 @@ public class BattleManager : MonoBehaviour, ISerializable
                 actionQueue.Add(PerformEnemyAction, actionLength);
             }
         }
-        preTurnIsMade = true; // prevents turns being prepared again if game is saved and restored while the battle still ongooing
+        preTurnIsMade = IsBattleActive; // prevents turns being prepared again if game is saved and restored while the battle still ongooing
     }
 
     /// <summary>

@@ -128,12 +128,11 @@ public class Enemy : Character
         }
         set
         {
-            // Clamped to the stat-adjusted maximum. Any assignment that leaves health at or below
-            // 0 grants the rewards and calls Die, including repeat assignments, because this
-            // setter has no IsDead guard.
+            // Clamped to the stat-adjusted maximum. The assignment that first leaves health at or
+            // below 0 grants the rewards and calls Die; later ones on the dead enemy do not.
             health = Mathf.Clamp(value, 0, MaxHealth);
 
-            if (health <= 0)
+            if (health <= 0 && !IsDead)
             {
                 // Gold is a random float between 80% and 120% of goldReward, truncated to an
                 // integer.

@@ -135,8 +135,8 @@ public class GameManager : MonoBehaviour, ISerializable
 
     public void CreateSnapshot()
     {
-        // Every sub-snapshot must be created before its GetState is read. battleData is captured
-        // before battleManager.CreateSnapshot, so it holds the previous battle snapshot.
+        // Every sub-snapshot must be created before its GetState is read. battleData is read first,
+        // but it is the battle manager's own data object, which battleManager.CreateSnapshot fills.
         gameData.currentLevel = CurrentLevel.Number;
         gameData.turnNumber = TurnNumber;
         ActivePlayer.CreateSnapshot();
@@ -420,10 +420,9 @@ public class GameManager : MonoBehaviour, ISerializable
         // Create player
         if (spawnPlayer)
         {
-            // Test levels always spawn prefab index 3, but the saved prefab name is taken from
-            // index 0.
+            // Test levels always spawn prefab index 3, and save it under that prefab's name.
             player = Instantiate(PrefabManager.Instance.playerPrefabs[3].gameObject).GetComponent<Player>();
-            ((PlayerData)player.GetState()).prefabName = PrefabManager.Instance.playerPrefabs[0].name; // Is legacy, since prefab name was not stored in monk data
+            ((PlayerData)player.GetState()).prefabName = PrefabManager.Instance.playerPrefabs[3].name; // Is legacy, since prefab name was not stored in monk data
         }
 
         // A seed of 0 means a random seed. A random draw that returns 0 is therefore kept as 0

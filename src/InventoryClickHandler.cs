@@ -83,10 +83,10 @@ public class InventoryClickHandler : MonoBehaviour, IMultilingual
 
     private void OnBattleClick(UIMiniCard clickedCard, UIInventory inventory)
     {
-        // Both null checks sit in one condition, so a null card never reaches the cast; the cast
-        // assumes every card shown in battle holds a ConsumableCardInfo. The card is removed only
-        // when ConsumableAction returns true.
-        if (clickedCard != null && Spawner.ConsumableAction((ConsumableCardInfo) clickedCard.Card.cardInfo,
+        // The null checks sit in one condition, so neither a null card nor an empty slot reaches
+        // the cast; the cast assumes every card shown in battle holds a ConsumableCardInfo. The
+        // card is removed only when ConsumableAction returns true.
+        if (clickedCard != null && clickedCard.Card != null && Spawner.ConsumableAction((ConsumableCardInfo) clickedCard.Card.cardInfo,
                 GameManager.Instance.ActivePlayer, true))
         {
             GameManager.Instance.ActivePlayer.inventory.RemoveCard(clickedCard.Card);

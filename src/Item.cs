@@ -72,12 +72,9 @@ public class Item : MonoBehaviour, ISerializable
                 spriteRenderer.sprite = spriteVariations[spriteNum];
             }
         }
-        if (data.isInverted)
+        foreach (var item in spriteRenderers)
         {
-            foreach (var item in spriteRenderers)
-            {
-                item.flipX = true;
-            }
+            item.flipX = data.isInverted;
         }
     }
 

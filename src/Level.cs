@@ -492,13 +492,13 @@ public class Level : ISerializable
     }
 
     /// <summary>
-    /// The new size comes from Description dimensions, not the current map, so repeated expansions
-    /// do not add up.
+    /// The new size comes from the current map, so repeated expansions add up as the room shifts
+    /// do.
     /// </summary>
     public void Expand(int left, int bottom, int right, int top)
     {
         //shift rooms
-        Room[,] newGameMap = new Room[Description.dimensionX + left + right, Description.dimensionY + bottom + top];
+        Room[,] newGameMap = new Room[gameMap.GetLength(0) + left + right, gameMap.GetLength(1) + bottom + top];
         foreach (Room tr in gameMap)
         {
             if (tr != null)

@@ -121,12 +121,13 @@ public class LevelDescription
         Dictionary<RoomType, float> roomTypeQuantities = new Dictionary<RoomType, float>();
 
         // Start and exit always count as one room each, even when both have the same type. That is
-        // why medianRoomQuantity - 2 is used for the rest.
-        roomTypeQuantities.Add(startRoomType, 1);
-        if (roomTypeQuantities.ContainsKey(exitRoomType))
-            roomTypeQuantities[exitRoomType]++;
+        // why medianRoomQuantity - 2 is used for the rest. A Generated type counts as a picked one.
+        RoomType exitType = ExitRoomType;
+        roomTypeQuantities.Add(StartRoomType, 1);
+        if (roomTypeQuantities.ContainsKey(exitType))
+            roomTypeQuantities[exitType]++;
         else
-            roomTypeQuantities.Add(exitRoomType, 1);
+            roomTypeQuantities.Add(exitType, 1);
         int remainingRoomNum = medianRoomQuantity - 2;
 
         // MAX_STORED_ROOM_QUANTITIES (100) stands in as the whole percentage here, so this is the

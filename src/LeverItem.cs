@@ -43,11 +43,12 @@ public class LeverItem : ActiveItem
     }
 
     /// <summary>
-    /// Only sets the sprite. isUsed is not updated here.
+    /// An unlocked connection makes the lever a used one, sprite and state alike.
     /// </summary>
     public void Init(RoomConnection connection, bool isLocked = true)
     {
         this.connection = connection;
+        isUsed = !isLocked;
         foreach (SpriteRenderer spriteRenderer in spriteRenderers)
         {
             spriteRenderer.sprite = isLocked ? normalImage : usedImage;

@@ -387,8 +387,7 @@ public class PlayerInventory : Inventory
     }
 
     /// <summary>
-    /// A slot is rebuilt from saved data only when it is empty. A slot that is already filled keeps
-    /// its live card, and a null in the data clears the slot.
+    /// Every slot is rebuilt from the saved data, and a null in the data clears the slot.
     /// </summary>
     public override void SetState(IData data)
     {
@@ -399,7 +398,7 @@ public class PlayerInventory : Inventory
         {
             weapon = null;
         }
-        else if (weapon == null)
+        else
         {
             weapon = new Card(playerInventoryData.weapon);
         }
@@ -407,7 +406,7 @@ public class PlayerInventory : Inventory
         {
             armor = null;
         }
-        else if (armor == null)
+        else
         {
             armor = new Card(playerInventoryData.armor);
         }
@@ -415,7 +414,7 @@ public class PlayerInventory : Inventory
         {
             ring1 = null;
         }
-        else if (ring1 == null)
+        else
         {
             ring1 = new Card(playerInventoryData.ring1);
         }
@@ -423,7 +422,7 @@ public class PlayerInventory : Inventory
         {
             ring2 = null;
         }
-        else if (ring2 == null)
+        else
         {
             ring2 = new Card(playerInventoryData.ring2);
         }
@@ -431,7 +430,7 @@ public class PlayerInventory : Inventory
         {
             backpack = null;
         }
-        else if (backpack == null)
+        else
         {
             backpack = new Card(playerInventoryData.backpack);
         }
@@ -439,7 +438,7 @@ public class PlayerInventory : Inventory
         {
             utility = null;
         }
-        else if (utility == null)
+        else
         {
             utility = new Card(playerInventoryData.utility);
         }

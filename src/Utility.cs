@@ -71,9 +71,8 @@ public static class Utility
     public static RoomType RandomRoom(List<RoomType> exceptionRooms = null)
     {
         List<RoomType> allRooms = new List<RoomType>();
-        if (exceptionRooms == null)
-            exceptionRooms = new List<RoomType>();
-        // This adds Unknown to the caller's list, once more on every call.
+        // A copy, so Unknown is not added to the caller's own list.
+        exceptionRooms = exceptionRooms == null ? new List<RoomType>() : new List<RoomType>(exceptionRooms);
         exceptionRooms.Add(RoomType.Unknown);
         foreach (RoomType roomType in System.Enum.GetValues(typeof(RoomType)))
         {

@@ -98,6 +98,28 @@ public class BattleTests
     }
 
     [Fact]
+    public void ABattleEndedInTheEnemysPreTurnLeavesTheNextOneWholeAndAKillPaysOnce()
+    {
+        var game = NextToTheRat();
+        var rat = Game.Manager.CurrentLevel.GetRoom(4, 4).RoomCharacter;
+        rat.AddStatus(StatusType.Bleeding);
+        rat.Health = 1;
+        Random.InitState(2);   // the rat's turn first: its bleeding kills it
+        game.Do("tap 4 4", "wait 3");
+        Assert.False(Game.Manager.IsInBattle);
+
+        var next = Spawn("Rat", Game.Manager.CurrentLevel.GetRoom(4, 5));
+        Random.InitState(2);   // the hero's turn first: his pre-turn makes him bleed
+        game.Do("call Testing GiveStatus", "tap 4 5");
+        HeroTurn(game, "press HeadButton");
+        Assert.Contains(BattleConsole.Messages, m => m.message == "CONSOLE_MESSAGE_BLEEDING" && m.args[0] == "Monk");
+        next.TakeDamage(100, 0.1f);   // two hits queued in one turn
+        next.TakeDamage(100, 0.1f);
+        game.Do("wait 3");
+        Assert.Single(BattleConsole.Messages, m => m.message == "CONSOLE_MESSAGE_DEFEATED_ENEMY");
+    }
+
+    [Fact]
     public void ExperienceRaisesTheLevelAndTheSkillsTreeLearnsOnlyWithPointsAndTheParentSkill()
     {
         var game = Game.Start(15).NewRun();
