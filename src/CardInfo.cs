@@ -1,63 +1,53 @@
+using System;
 using UnityEngine;
 
-[CreateAssetMenu(menuName = "Consumable card data")]
-public class ConsumableCardInfo : CardInfo {
+/// <summary>
+/// Card asset; id is the save and lookup key. Shop prices grow with the level's inflation.
+/// </summary>
+public abstract class CardInfo : ScriptableObject
+{
+    public string id;
+    public Sprite image;
+    public int recyclePrice;
+    [SerializeField] private int shopSellPrice;
+    [SerializeField] private int shopBuyPrice;
+    public int stackSize = 1;
+    public bool isStackable;
 
-	public SoundEntity useSound;
-	public ConsumableType consumableType;
-	public bool usedInLevel;
-	public bool usedInBattle;
+    public abstract CardType Type { get; }
 
-	public override CardType Type {
-		get {
-			return CardType.Consumable;
-		}
-	}
+    public virtual bool ForBattle
+    {
+        get { return false; }
+    }
 
-	/// <summary>
-	/// Battle and level usability come straight from the two serialized flags, so a card can allow
-	/// both or neither.
-	/// </summary>
-	public override bool ForBattle {
-		get {
-			return usedInBattle;
-		}
-	}
+    public virtual bool ForLevel
+    {
+        get { return true; }
+    }
 
-	public override bool ForLevel {
-		get {
-			return usedInLevel;
-		}
-	}
+    public int ShopSellPrice(int levelNum)
+    {
+        return InflatedPrice(shopSellPrice, levelNum);
+    }
 
-}
+    public int ShopBuyPrice(int levelNum)
+    {
+        return InflatedPrice(shopBuyPrice, levelNum);
+    }
 
-[CreateAssetMenu(menuName = "Equipment card data")]
-public class EquipmentCardInfo : CardInfo {
+    public string TitleLanguageKey
+    {
+        get { return "CARD_TITLE_" + id.ToUpper(); }
+    }
 
-	public StringSprites worldImages;
-	public EquipmentType equipmentType;
-	public bool isDurable;
-	public float durabilityDamagePerUse;
-	public StatModifier[] statModifiers;
+    public string DescriptionLanguageKey
+    {
+        get { return "CARD_DESCRIPTION_" + id.ToUpper(); }
+    }
 
-	public override CardType Type {
-		get {
-			return CardType.Equipment;
-		}
-	}
-
-	/// <summary>
-	/// Returns the first modifier matching the type, or null when none matches; a duplicate type
-	/// after the first is never returned.
-	/// </summary>
-	public StatModifier GetStatModifier(StatType statType) {
-		foreach (StatModifier statModifier in statModifiers) {
-			if (statModifier.statType == statType) {
-				return statModifier;
-			}
-		}
-		return null;
-	}
-
+    private int InflatedPrice(int price, int levelNum)
+    {
+        return (int)Math.Round(price * GameManager.Instance.CurrentInflation(levelNum), MidpointRounding.AwayFromZero);
+    }
 }

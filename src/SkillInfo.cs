@@ -1,58 +1,84 @@
+using System;
 using UnityEngine;
 
-[CreateAssetMenu(menuName = "Active skill data")]
-public class ActiveSkillInfo : SkillInfo {
 
-	public bool isAffectedByEvasion;
-	public bool isAffectedByWeaponAccuracy;
-	[SerializeField] protected float performTime;
-	[SerializeField] protected float waitTime;
-	public SoundEntity successSound;
-	public SoundEntity failSound;
 
-	public float PerformTime {
-		get {
-			return performTime;
-		}
-	}
+[CreateAssetMenu(menuName = "Skill data")]
+public class SkillInfo : ScriptableObject
+{
+    [Serializable]
+    public class SkillLevel
+    {
+        public int pointsPrice; // price for increasing skill level
+        public StatModifier[] statModifiers;
+        public int coolDown; // Even for passive skills
+        public float successChance; // Even for passive skills
+    }
 
-	/// <summary>
-	/// Total time of the skill is perform time plus wait time; subclasses may override it.
-	/// </summary>
-	public virtual float TotalTime {
-		get {
-			return performTime + waitTime;
-		}
-	}
+    public string id;
+    public SkillType type;
+    public Sprite pic;
+    public Color picColor;
+    public SkillLevel[] skillLevels;
 
-	public override bool IsSkillActive {
-		get {
-			return true;
-		}
-	}
 
-	public string SkillSuccessLanguageKey {
-		get {
-			// Key is built from the upper-cased id, so ids differing only in case share one
-			// message key.
-			return "CONSOLE_MESSAGE_SUCCESS_" + id.ToUpper();
-		}
-	}
+    /// <summary>
+    /// Level is 1-based. Returns null when this level has no modifier for the stat.
+    /// </summary>
+    public StatModifier GetStatModifier(StatType statType, int level)
+    {
+        foreach (StatModifier m in skillLevels[level - 1].statModifiers)
+        {
+            if (m.statType == statType)
+            {
+                return m;
+            }
+        }
+        return null;
+    }
 
-	public string SkillFailLanguageKey {
-		get {
-			return "CONSOLE_MESSAGE_FAIL_" + id.ToUpper();
-		}
-	}
+    public int MaxLevel
+    {
+        get { return skillLevels.Length; }
+    }
 
-}
+    /// <summary>
+    /// A level above MaxLevel costs int.MaxValue, so no amount of points can buy it. Level 0 or
+    /// less would index out of range.
+    /// </summary>
+    public int SkillPointsNeeded(int level)
+    {
+        if (level > skillLevels.Length)
+        {
+            return int.MaxValue;
+        }
+        return skillLevels[level - 1].pointsPrice;
+    }
 
-[CreateAssetMenu(menuName = "Attack skill data")]
-public class AttackSkillInfo : ActiveSkillInfo {
+    public string NameLanguageKey
+    {
+        get { return "SKILL_NAME_" + id.ToUpper(); }
+    }
 
-	/// <summary>
-	/// Sound for a critical hit, separate from the success and fail sounds of the base class.
-	/// </summary>
-	public SoundEntity critSound;
+    public string DescriptionLanguageKey
+    {
+        get { return "SKILL_DESCRIPTION_" + id.ToUpper(); }
+    }
 
+    public string LevelDescriptionLanguageKey(int level)
+    {
+        return "SKILL_DESCRIPTION_" + id.ToUpper() + "_LEVEL" + level;
+    }
+
+
+
+    public virtual bool IsSkillActive
+    {
+        get { return false; }
+    }
+
+    public virtual bool IsAffectingBattle
+    {
+        get { return false; }
+    }
 }
