@@ -278,7 +278,7 @@ public class CameraBehavior : MonoBehaviour
 
     #region MoveTo
 
-    public void MoveTo(Cell cell, iTween.EaseType easyType, float speed, float maxTime,
+    public void MoveTo(Cell cell, iTween.EaseType easeType, float speed, float maxTime,
         Action callback, bool lockMovement, bool unlockMovement)
     {
         this.unlockMovement = unlockMovement;
@@ -295,14 +295,14 @@ public class CameraBehavior : MonoBehaviour
         if (Mathf.Abs((transform.position - position).magnitude / speed) > maxTime)
         {
             iTween.MoveTo(movingHolderTransform.gameObject,
-                iTween.Hash("easetype", easyType, "position", position, "time", maxTime, "oncomplete",
+                iTween.Hash("easetype", easeType, "position", position, "time", maxTime, "oncomplete",
                     "OnMoveCallback", "oncompleteparams", callback == null ? (Action) (() => { }) : callback,
                     "oncompletetarget", gameObject));
         }
         else
         {
             iTween.MoveTo(movingHolderTransform.gameObject,
-                iTween.Hash("easetype", easyType, "position", position, "speed", speed, "oncomplete",
+                iTween.Hash("easetype", easeType, "position", position, "speed", speed, "oncomplete",
                     "OnMoveCallback", "oncompleteparams", callback == null ? (Action) (() => { }) : callback,
                     "oncompletetarget", gameObject));
         }
@@ -324,10 +324,10 @@ public class CameraBehavior : MonoBehaviour
         }
     }
 
-    public void FocusOn(Cell cell, iTween.EaseType easyType, float speed)
+    public void FocusOn(Cell cell, iTween.EaseType easeType, float speed)
     {
         iTween.MoveTo(movingHolderTransform.gameObject,
-            iTween.Hash("easetype", easyType, "x", cell.x * 250, "y", cell.y * 150, "speed", speed));
+            iTween.Hash("easetype", easeType, "x", cell.x * 250, "y", cell.y * 150, "speed", speed));
     }
 
     #endregion
@@ -572,39 +572,39 @@ public class CameraBehavior : MonoBehaviour
 
         calculatedScreenHeight = Screen.height;
         cameraSizes.Clear();
-        int num = 0; // counter
-        float result;
+        int step = 0; // counter
+        float size;
         do
         {
-            num++;
-            // Integer division: Screen.height and num * 2 are both ints, so each size is a whole
+            step++;
+            // Integer division: Screen.height and step * 2 are both ints, so each size is a whole
             // number, e.g. height 1080 gives 540, 270, 180, 135, 108, ... Sizes come out in
             // falling order, so index 0 is the widest view and higher indices zoom in.
-            result = Screen.height / (num * 2);
+            size = Screen.height / (step * 2);
             // Only sizes between MaxZoom (120) and MinZoom (700) are kept; with height 1080 that
             // leaves 540, 270, 180 and 135. If no size falls in range the list stays empty and
             // indexing it will throw.
-            if (result <= MinZoom && result >= MaxZoom) // apply only zoom levels in MinZoom and MaxZoom range
+            if (size <= MinZoom && size >= MaxZoom) // apply only zoom levels in MinZoom and MaxZoom range
             {
-                cameraSizes.Add(result);
+                cameraSizes.Add(size);
             }
-        } while (result >= MaxZoom);
+        } while (size >= MaxZoom);
         // save camera sizes
 
         // calculating battle camera zoom by calculating zoom values based on half of the screen without optimizing it
-        num = 0;
+        step = 0;
         // Keeps the smallest whole-division size that is still at least BattleZoom (70); with
         // height 1080 that is 77, because the next one, 67, is below 70.
         while (true)
         {
-            num++;
-            result = Screen.height / (num * 2);
-            if (result - BattleZoom < 0)
+            step++;
+            size = Screen.height / (step * 2);
+            if (size - BattleZoom < 0)
             {
                 break;
             }
 
-            battleCameraSize = result;
+            battleCameraSize = size;
         }
     }
 
