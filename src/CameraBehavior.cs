@@ -264,11 +264,11 @@ public class CameraBehavior : MonoBehaviour
         if (softMove) // for focus on player after battle
         {
             iTween.MoveTo(movingHolderTransform.gameObject,
-                iTween.Hash("easetype", iTween.EaseType.easeOutCubic, "x", cell.x * 250, "y", cell.y * 150, "speed", 300f));
+                iTween.Hash("easetype", iTween.EaseType.easeOutCubic, "x", cell.x * LevelGenerator.ROOM_STEP_X, "y", cell.y * LevelGenerator.ROOM_STEP_Y, "speed", 300f));
             return;
         }
 
-        movingHolderTransform.position = new Vector2(cell.x * 250, cell.y * 150);
+        movingHolderTransform.position = new Vector2(cell.x * LevelGenerator.ROOM_STEP_X, cell.y * LevelGenerator.ROOM_STEP_Y);
     }
 
     public void StopMove()
@@ -288,7 +288,7 @@ public class CameraBehavior : MonoBehaviour
             isLocked = true;
         }
 
-        var position = new Vector3(cell.x * 250, cell.y * 150, transform.position.z);
+        var position = new Vector3(cell.x * LevelGenerator.ROOM_STEP_X, cell.y * LevelGenerator.ROOM_STEP_Y, transform.position.z);
 
         // If moving at the given speed would take longer than maxTime, the move is driven by time
         // instead, so long moves are capped at maxTime.
@@ -327,7 +327,7 @@ public class CameraBehavior : MonoBehaviour
     public void FocusOn(Cell cell, iTween.EaseType easeType, float speed)
     {
         iTween.MoveTo(movingHolderTransform.gameObject,
-            iTween.Hash("easetype", easeType, "x", cell.x * 250, "y", cell.y * 150, "speed", speed));
+            iTween.Hash("easetype", easeType, "x", cell.x * LevelGenerator.ROOM_STEP_X, "y", cell.y * LevelGenerator.ROOM_STEP_Y, "speed", speed));
     }
 
     #endregion
@@ -371,8 +371,8 @@ public class CameraBehavior : MonoBehaviour
             new Vector2((toCell - fromCell).x, (toCell - fromCell).y).magnitude / MOVE_SPEED;
         moveTime = randomizeStart == true ? UnityEngine.Random.Range(0f, totalMoveTime) : 0f;
         autoMove = true;
-        moveFrom = new Vector3(fromCell.x * 250, fromCell.y * 150);
-        moveTo = new Vector3(toCell.x * 250, toCell.y * 150);
+        moveFrom = new Vector3(fromCell.x * LevelGenerator.ROOM_STEP_X, fromCell.y * LevelGenerator.ROOM_STEP_Y);
+        moveTo = new Vector3(toCell.x * LevelGenerator.ROOM_STEP_X, toCell.y * LevelGenerator.ROOM_STEP_Y);
     }
 
     public void StopAutoMove()
@@ -394,7 +394,7 @@ public class CameraBehavior : MonoBehaviour
 
     public void ExpandBounds(int x, int y)
     {
-        Vector3 expand = new Vector3(x * 250, y * 150, 0f);
+        Vector3 expand = new Vector3(x * LevelGenerator.ROOM_STEP_X, y * LevelGenerator.ROOM_STEP_Y, 0f);
         // This shifts the whole box by the given number of cells; it does not grow it.
         minBound += expand;
         maxBound += expand;
@@ -402,7 +402,7 @@ public class CameraBehavior : MonoBehaviour
 
     public void AddBound(Cell newCell)
     {
-        Vector2 pos = new Vector2(newCell.x * 250, newCell.y * 150);
+        Vector2 pos = new Vector2(newCell.x * LevelGenerator.ROOM_STEP_X, newCell.y * LevelGenerator.ROOM_STEP_Y);
 
         if (pos.x > maxBound.x)
             maxBound = new Vector3(pos.x, maxBound.y);
