@@ -190,8 +190,7 @@ public class CharacterVisuals : MonoBehaviour {
 
     public void UpdateHealthBar(bool animate = false) {
         // Clamped to 0..1 for the bar's x scale; e.g. 30 of 40 health gives 0.75.
-        float currentHealth = Mathf.Clamp(owner.Health / owner.MaxHealth, 0f, 1f);
-        UpdateHealthBar(currentHealth, animate);
+        UpdateHealthBar(Mathf.Clamp(owner.Health / owner.MaxHealth, 0f, 1f), animate);
     }
 
     private void UpdateHealthBar(float value, bool animate = false) {
