@@ -69,10 +69,10 @@ public class EmailSubscription : MonoBehaviour
         // The check relies on MailAddress parsing, which can accept more than a plain address.
         if (IsValidEmail(email) != false)
         {
-            UnityWebRequest w = BuildWWW(email);
-            if (w != null)
+            UnityWebRequest request = BuildWWW(email);
+            if (request != null)
             {
-                StartCoroutine(SendRequest(w));
+                StartCoroutine(SendRequest(request));
             }
             else
             {
