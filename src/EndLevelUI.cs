@@ -109,9 +109,9 @@ public class EndLevelUI : UIScreen, IAdaptiveUI
 		// inside the list.
 		Utility.NormalizeItemsPool(ref roomProbabilityBars,  PrefabManager.Instance.roomBarPrefab, roomBarsHolder, roomProbabilities.Count);
 		int i = 0;
-		foreach (RoomProbability rp in roomProbabilities)
+		foreach (RoomProbability roomProbability in roomProbabilities)
 		{
-			roomProbabilityBars[i].Init(rp.roomType, rp.probability);
+			roomProbabilityBars[i].Init(roomProbability.roomType, roomProbability.probability);
 			i++;
 		}
 	}
@@ -142,16 +142,16 @@ public class EndLevelUI : UIScreen, IAdaptiveUI
 	}
 	public void Proceed()
 	{
-		Player p = GameManager.Instance.ActivePlayer;
+		Player player = GameManager.Instance.ActivePlayer;
 		// Items still in the backpack are sold when the player proceeds, so the player is asked
 		// first. Cancel leaves everything as it was.
-		if (p.inventory.InventoryItemsCount(true) > 0)
+		if (player.inventory.InventoryItemsCount(true) > 0)
 		{
 			UIManager.Instance.ShowDialog(new ModalDialogDetails(LocalizationManager.GetTranslation("MESSAGE_SELL_CARDS"), new EventButtonDetails(LocalizationManager.GetTranslation("CONTINUE"), () =>
 			{
 				// RecycleInventory runs only after the player confirms, and the value it returns
 				// goes into the console message.
-				UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_RECYCLE_INVENTORY", new string[] { p.inventory.RecycleInventory().ToString() }, ConsoleMessageType.Regular));
+				UIManager.Instance.WriteConsole(ConsoleType.Level, new ConsoleMessage("CONSOLE_MESSAGE_RECYCLE_INVENTORY", new string[] { player.inventory.RecycleInventory().ToString() }, ConsoleMessageType.Regular));
 				SoundManager.Play(GameManager.Instance.goldSound);
 				NextLevel();
 			}), new EventButtonDetails(LocalizationManager.GetTranslation("CANCEL"))));
