@@ -173,18 +173,18 @@ public class GameConsole : MonoBehaviour, IMultilingual
 	private void UpdateConsole()
 	{
 		// Bottom-to-top fills from the last slot up: with 3 messages, i = 2 goes to slot 4 and i =
-		// 0 goes to slot 2. The fixed 5 assumes lines has five entries.
+		// 0 goes to slot 2. MAX_LINES assumes lines has that many entries.
 		for (int i = messages.Count - 1; i >= 0; --i)
 		{	
 			// Получаем информацию (текст) о сообщениях для включения в таблицу консоли. 
 			
 			if (messages[i].args != null)
 			{
-				lines[bottomToTopOrientation ? 5 - (messages.Count - i) : i].text = string.Format(LocalizationManager.GetTranslation(messages[i].message), messages[i].args);
+				lines[bottomToTopOrientation ? MAX_LINES - (messages.Count - i) : i].text = string.Format(LocalizationManager.GetTranslation(messages[i].message), messages[i].args);
 			}
 			else
 			{
-				lines[bottomToTopOrientation ? 5 - (messages.Count - i) : i].text = LocalizationManager.GetTranslation(messages[i].message);
+				lines[bottomToTopOrientation ? MAX_LINES - (messages.Count - i) : i].text = LocalizationManager.GetTranslation(messages[i].message);
 			}
 
 			// В зависимости от типа сообщения задаем информацию ( цвет букв, фона и т.д. ). 
@@ -192,17 +192,17 @@ public class GameConsole : MonoBehaviour, IMultilingual
 			{
 				// Обычное сообщени. 
 				case ConsoleMessageType.Regular:
-					lines[bottomToTopOrientation ? 5 - (messages.Count - i) : i].color = regularMessageColor;
+					lines[bottomToTopOrientation ? MAX_LINES - (messages.Count - i) : i].color = regularMessageColor;
 					break;
 
 				// Поезитивное сообщени (зеленое).
 				case ConsoleMessageType.Positive:
-					lines[bottomToTopOrientation ? 5 - (messages.Count - i) : i].color = positiveMessageColor;
+					lines[bottomToTopOrientation ? MAX_LINES - (messages.Count - i) : i].color = positiveMessageColor;
 					break;
 
 				// Негативное сообщени (красное).
 				case ConsoleMessageType.Negative:
-					lines[bottomToTopOrientation ? 5 - (messages.Count - i) : i].color = negativeMessageColor;
+					lines[bottomToTopOrientation ? MAX_LINES - (messages.Count - i) : i].color = negativeMessageColor;
 					break;
 			}
 		}
