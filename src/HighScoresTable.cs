@@ -27,7 +27,7 @@ public class HighScoresTable : MonoBehaviour
 
 		playerDummies.Clear();
 
-		int k = 0;
+		int rowIndex = 0;
 		List<EventsDataContainer> toDelete = new List<EventsDataContainer>();
 
 		foreach (var data in recordsData.data)
@@ -40,10 +40,10 @@ public class HighScoresTable : MonoBehaviour
 
 			if (data.Data != null)
 			{
-				// Rows are filled only for records with Data, so k can trail the record index. The
+				// Rows are filled only for records with Data, so rowIndex can trail the record index. The
 				// second pool resize drops the rows left unused.
-				rows[k].Init(data, k, () => onClickAction(data.Data, player));
-				k++;
+				rows[rowIndex].Init(data, rowIndex, () => onClickAction(data.Data, player));
+				rowIndex++;
 			}
 			else
 			{

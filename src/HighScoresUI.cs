@@ -32,8 +32,7 @@ public class HighScoresUI : UIScreen
 		{
 			// The table order in the inspector must follow the Difficulty enum order, because the
 			// index is cast to it.
-			RecordsData rd = GameManager.Instance.Records((Difficulty)i);
-			tables[i].Init(rd, (eventsData, player) =>
+			tables[i].Init(GameManager.Instance.Records((Difficulty)i), (eventsData, player) =>
 			{
 				gameOverPopup.Init(eventsData, player, () =>
 					{
