@@ -87,9 +87,9 @@ public class LoginUI : MonoBehaviour
         Debug.Log(error);
     }
 
-    private void OnUpdatedUserDisplayName(UpdateUserTitleDisplayNameResult obj)
+    private void OnUpdatedUserDisplayName(UpdateUserTitleDisplayNameResult result)
     {
-        Debug.Log(obj);
+        Debug.Log(result);
     }
 
     public void OnLoginSubmit()
