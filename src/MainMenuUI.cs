@@ -64,9 +64,9 @@ public class MainMenuUI : UIScreen {
 		if (backgroundLevelData == null)
 		{
 			backgroundLevelSeed = Random.Range(int.MinValue, int.MaxValue);
-			Level l = GameManager.Instance.LoadTestLevel(backgroundLevelInfo.number, backgroundLevelSeed, backgroundLevelInfo.Description(backgroundLevelSeed), false);
-			l.CreateSnapshot();
-			backgroundLevelData = (LevelData)l.GetState();
+			Level level = GameManager.Instance.LoadTestLevel(backgroundLevelInfo.number, backgroundLevelSeed, backgroundLevelInfo.Description(backgroundLevelSeed), false);
+			level.CreateSnapshot();
+			backgroundLevelData = (LevelData)level.GetState();
 
 			// The camera is unlocked to change the zoom, then locked again so input cannot move it
 			// while it pans from start to exit.
@@ -79,8 +79,8 @@ public class MainMenuUI : UIScreen {
 		{
 			// A different level is loaded (after playing), so the saved background is restored and
 			// fully revealed.
-			Level l = GameManager.Instance.LoadLevel(backgroundLevelData, backgroundLevelInfo.Description(backgroundLevelSeed));
-			l.RevealLevel(true);
+			Level level = GameManager.Instance.LoadLevel(backgroundLevelData, backgroundLevelInfo.Description(backgroundLevelSeed));
+			level.RevealLevel(true);
 			UIManager.Instance.levelCamera.Unlock();
 			UIManager.Instance.levelCamera.SetFarZoom(false, 0.7f);
 			UIManager.Instance.levelCamera.Lock();
