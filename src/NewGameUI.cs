@@ -157,15 +157,15 @@ public class NewGameUI : UIScreen, IAdaptiveUI
 
 		foreach (Player player in PrefabManager.Instance.playerPrefabs)
 		{
-			Player p = Instantiate(player, charactersHolder, false).GetComponent<Player>();
-			p.characterVisuals.ToggleMask(false);
-			p.transform.localPosition = Vector3.zero;
-			heroes.Add(p);
-			p.characterVisuals.ForceInitDefaultArmorSprites();
-			p.characterVisuals.ToggleVisuals(false);
-			p.UpdateEquipment();
+			Player hero = Instantiate(player, charactersHolder, false).GetComponent<Player>();
+			hero.characterVisuals.ToggleMask(false);
+			hero.transform.localPosition = Vector3.zero;
+			heroes.Add(hero);
+			hero.characterVisuals.ForceInitDefaultArmorSprites();
+			hero.characterVisuals.ToggleVisuals(false);
+			hero.UpdateEquipment();
 			// Moved to the "Level UI" layer so only the hero camera draws them.
-			Utility.ChangeLayersRecursively(p.transform, "Level UI");
+			Utility.ChangeLayersRecursively(hero.transform, "Level UI");
 		}
 	}
 
