@@ -27,8 +27,7 @@ public class RoomActionsBar : MonoBehaviour
             List<Card> cards = player.inventory.GetCards(new InventoryFilter(CardType.Room), false);
             foreach (Card card in cards)
             {
-                bool tryResult = TryRoomCard(player, room, card, index);
-                if (tryResult)
+                if (TryRoomCard(player, room, card, index))
                 {
                     index++;
                 }
@@ -40,8 +39,7 @@ public class RoomActionsBar : MonoBehaviour
             //consumables
             foreach (Card card in cards)
             {
-                bool tryResult = TryConsumableCard(player, room, card, index);
-                if (tryResult)
+                if (TryConsumableCard(player, room, card, index))
                 {
                     index++;
                 }
@@ -50,8 +48,7 @@ public class RoomActionsBar : MonoBehaviour
             // deployables. A card that qualifies in both passes would take two slots.
             foreach (Card card in cards)
             {
-                bool tryResult = TryDeployableCard(player, room, card, index);
-                if (tryResult)
+                if (TryDeployableCard(player, room, card, index))
                 {
                     index++;
                 }

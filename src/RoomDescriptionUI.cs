@@ -38,8 +38,7 @@ public class RoomDescriptionUI : MonoBehaviour
         transform.SetAsLastSibling();
         transform.SetSiblingIndex(caller.GetSiblingIndex() + 1);
         // Translations use "<br>" for line breaks, and Text needs "\n".
-        string description = LocalizationManager.GetTranslation("ROOM_DESCRIPTION_" + roomType.ToString().ToUpper()).Replace("<br>", "\n");
-        descriptionText.text = description;
+        descriptionText.text = LocalizationManager.GetTranslation("ROOM_DESCRIPTION_" + roomType.ToString().ToUpper()).Replace("<br>", "\n");
 
         // Cleared on every Show so a card from an earlier call cannot fire.
         useCardButton.onClick.RemoveAllListeners();
