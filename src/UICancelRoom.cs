@@ -15,6 +15,6 @@ public class UICancelRoom : MonoBehaviour {
     public void Init(Cell location, Action clickAction) {
         this.clickAction = clickAction;
         // One grid cell spans 250 by 150 local units, so cell (2, 3) sits at (500, 450).
-        transform.localPosition = new Vector3(location.x * 250, location.y * 150);
+        transform.localPosition = new Vector3(location.x * LevelGenerator.ROOM_STEP_X, location.y * LevelGenerator.ROOM_STEP_Y);
     }
 }

@@ -32,6 +32,6 @@ public class UITransformRoom : MonoBehaviour {
         this.location = location;
         // Uses the same 250 by 150 cell spacing as UICancelRoom, so both marker types line up on
         // the grid.
-        transform.localPosition = new Vector3(location.x * 250, location.y * 150);
+        transform.localPosition = new Vector3(location.x * LevelGenerator.ROOM_STEP_X, location.y * LevelGenerator.ROOM_STEP_Y);
     }
 }
