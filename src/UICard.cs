@@ -63,7 +63,7 @@ public class UICard : MonoBehaviour
             // modifier takes the next unused tag.
             var tagsList = new List<CardTag>(additionalTags);
 
-            foreach (var stat in ((EquipmentCardInfo) card.cardInfo).statModifiers)
+            foreach (var stat in eqInfo.statModifiers)
             {
                 tagsList[0].tagText.text = stat.ToString();
                 // tagsColors is indexed by the stat type's numeric value, so it needs one entry

@@ -57,7 +57,7 @@ public class UISkill : MonoBehaviour {
 			// Only skills with a parent get a connection, so connectionToParent stays null for
 			// root skills.
 			connectionToParent = Instantiate(PrefabManager.Instance.connectionPrefab, holder, true).GetComponent<UIConnection>();
-			connectionToParent.Generate((Vector2)parentSkill.transform.position, (Vector2)transform.position);
+			connectionToParent.Generate(parentSkill.transform.position, transform.position);
 		}
 	}
 
