@@ -41,13 +41,13 @@ public class UIDiagram : MonoBehaviour
 
 			Color.RGBToHSV(col, out float h, out float s, out float v);
 
-			s *= (((float)value / (float)max));
+			s *= (float)value / max;
 
 			col = Color.HSVToRGB(h, s, v);
 
 			// Without names, columns are labelled 1, 2, 3 and so on; columnNames needs at least as
 			// many entries as values.
-			diagramElements[k].Init((int)(maxHeight * ((float)value / (float)max)), col, value + valuesPostfix, columnNames == null ? (k + 1).ToString() : columnNames[k]);
+			diagramElements[k].Init((int)(maxHeight * ((float)value / max)), col, value + valuesPostfix, columnNames == null ? (k + 1).ToString() : columnNames[k]);
 
 			k++;
 		}
@@ -77,12 +77,12 @@ public class UIDiagram : MonoBehaviour
 
 			Color.RGBToHSV(col, out float h, out float s, out float v);
 
-			s *= (((float)value / (float)max));
+			s *= (float)value / max;
 
 			col = Color.HSVToRGB(h, s, v);
 
 			// Columns here are labelled with Roman numerals starting at I.
-			diagramElements[k].Init((int)(maxHeight * ((float)value / (float)max)), col, value.ToString(), UIManager.ToRoman(k + 1));
+			diagramElements[k].Init((int)(maxHeight * ((float)value / max)), col, value.ToString(), UIManager.ToRoman(k + 1));
 
 			k++;
 		}
@@ -113,11 +113,11 @@ public class UIDiagram : MonoBehaviour
 			total += pair.Value;
 		}
 
-		foreach (var ch in sorted)
+		foreach (var pair in sorted)
 		{
 			// Each room's colour comes from its roulette sector, and its label is the translation
 			// of the upper-case enum name.
-			diagramElements[i].Init((int)(maxHeight * (ch.Value / maxVal)), GameManager.Instance.roulette.GetSectorInfo(ch.Key).color, ch.Value.ToString("0.##"), LocalizationManager.GetTranslation(ch.Key.ToString().ToUpper()));
+			diagramElements[i].Init((int)(maxHeight * (pair.Value / maxVal)), GameManager.Instance.roulette.GetSectorInfo(pair.Key).color, pair.Value.ToString("0.##"), LocalizationManager.GetTranslation(pair.Key.ToString().ToUpper()));
 
 			i++;
 		}
