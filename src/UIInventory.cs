@@ -293,13 +293,13 @@ public class UIInventory : MonoBehaviour, IMultilingual
             if (stackItems)
             {
                 // Splits a quantity into full stacks plus a remainder. Quantity 25 with stackSize
-                // 10 gives 10, 10, 5. A stackSize of 0 or less never lowers n and the loop does
-                // not end.
-                int n = inventoryCard.quantity;
-                while (n > 0)
+                // 10 gives 10, 10, 5. A stackSize of 0 or less never lowers remaining and the loop
+                // does not end.
+                int remaining = inventoryCard.quantity;
+                while (remaining > 0)
                 {
-                    n -= inventoryCard.cardInfo.stackSize;
-                    TrySpawnCard(inventoryCard, n >= 0 ? inventoryCard.cardInfo.stackSize : inventoryCard.cardInfo.stackSize + n, orderNumber, usedCards);
+                    remaining -= inventoryCard.cardInfo.stackSize;
+                    TrySpawnCard(inventoryCard, remaining >= 0 ? inventoryCard.cardInfo.stackSize : inventoryCard.cardInfo.stackSize + remaining, orderNumber, usedCards);
                     orderNumber++;
                 }
             }
@@ -313,12 +313,12 @@ public class UIInventory : MonoBehaviour, IMultilingual
             }
         }
 
-        // Pads a limited inventory with empty cards up to ItemsLimit; emptySize is captured
+        // Pads a limited inventory with empty cards up to ItemsLimit; spawnedCount is captured
         // because spawnedCards grows inside the loop.
         if (isLimited && ItemsLimit > spawnedCards.Count)
         {
-            int emptySize = spawnedCards.Count;
-            for (int i = 0; i < ItemsLimit - emptySize; i++)
+            int spawnedCount = spawnedCards.Count;
+            for (int i = 0; i < ItemsLimit - spawnedCount; i++)
             {
                 TrySpawnCard(null, 0, orderNumber, usedCards);
                 orderNumber++;
@@ -402,13 +402,13 @@ public class UIInventory : MonoBehaviour, IMultilingual
         if (!isLimited) return false;
 
         if (spawnedCards.Count < ItemsLimit) return true;
-        int n = 0;
+        int filledCount = 0;
         foreach (var spawnedCard in spawnedCards)
         {
-            if (spawnedCard.Card != null) n++;
+            if (spawnedCard.Card != null) filledCount++;
         }
 
-        return n >= ItemsLimit;
+        return filledCount >= ItemsLimit;
     }
 
     /// <summary>
