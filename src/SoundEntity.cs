@@ -81,8 +81,8 @@ public class SoundEntity : ScriptableObject
     {
         Random.State initState = Random.state;
         Random.InitState(seed);
-        AudioClip answ = RandomClip;
+        AudioClip clip = RandomClip;
         Random.state = initState;
-        return answ;
+        return clip;
     }
 }

@@ -27,11 +27,11 @@ public class StringSprites
     /// </summary>
     public Sprite[] GetSprites(string id)
     {
-        foreach (StringObject n in overrideProperties)
+        foreach (StringObject overrideProperty in overrideProperties)
         {
-            if (n.HasID(id) == true)
+            if (overrideProperty.HasID(id) == true)
             {
-                return n.value;
+                return overrideProperty.value;
             }
         }
         return defaultValue;
@@ -42,13 +42,13 @@ public class StringSprites
     /// </summary>
     public Sprite GetSprite(string id, int spriteIndex = 0)
     {
-        foreach (StringObject n in overrideProperties)
+        foreach (StringObject overrideProperty in overrideProperties)
         {
-            if (n.HasID(id) == true)
+            if (overrideProperty.HasID(id) == true)
             {
-                if (n.value.Length > spriteIndex)
+                if (overrideProperty.value.Length > spriteIndex)
                 {
-                    return n.value[spriteIndex];
+                    return overrideProperty.value[spriteIndex];
                 }
                 else
                 {
