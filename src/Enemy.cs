@@ -281,7 +281,7 @@ public class Enemy : Character
         // Expected damage per hit, with crit as a percentage. Example: damage 10, crit 20%, x2
         // gives 12.
         stat.dps = damage * (1 + critChance / 100 * (critMultiplier - 1));
-        stat.turnsToKill = (float)maxHealth / ((stat.playerStat.Dps - defence) * (100 - evasion) / 100);
+        stat.turnsToKill = maxHealth / ((stat.playerStat.Dps - defence) * (100 - evasion) / 100);
         stat.damagePerLife = (damage - stat.playerStat.defence) * (1 + critChance / 100 * (critMultiplier - 1)) * stat.turnsToKill * ((100 - stat.playerStat.evasion) / 100);
     }
 
@@ -366,7 +366,7 @@ public class Enemy : Character
         targetRoom.EnemyEnter(this);
     }
 
-    public override bool TryMove(Room targetRoom, bool forceRetreat)
+    public override bool TryMove(Room targetRoom, bool forcePosition)
     {
         // Rooms hold at most one character, so an occupied target is refused. A successful move
         // also ends the turn.
@@ -375,7 +375,7 @@ public class Enemy : Character
             return false;
         }
 
-        if (base.TryMove(targetRoom, forceRetreat))
+        if (base.TryMove(targetRoom, forcePosition))
         {
             GameManager.Instance.MakeTurn();
 
