@@ -57,9 +57,9 @@ public class Card : ISerializable, System.IComparable<Card>
     {
         // Sort order is Equipment, then Item, then everything else. Within a type, higher
         // recyclePrice comes first, then ascending id.
-        int value1 = cardInfo.Type == CardType.Equipment ? 3 : cardInfo.Type == CardType.Item ? 2 : 1;
-        int value2 = other.cardInfo.Type == CardType.Equipment ? 3 : other.cardInfo.Type == CardType.Item ? 2 : 1;
-        if (value1 - value2 == 0)
+        int typeRank = cardInfo.Type == CardType.Equipment ? 3 : cardInfo.Type == CardType.Item ? 2 : 1;
+        int otherTypeRank = other.cardInfo.Type == CardType.Equipment ? 3 : other.cardInfo.Type == CardType.Item ? 2 : 1;
+        if (typeRank - otherTypeRank == 0)
         {
             if (other.cardInfo.recyclePrice - cardInfo.recyclePrice != 0)
             {
@@ -68,7 +68,7 @@ public class Card : ISerializable, System.IComparable<Card>
             return cardInfo.id.CompareTo(other.cardInfo.id);
         }
 
-        return value2 - value1;
+        return otherTypeRank - typeRank;
     }
 
     public int RecyclePrice
