@@ -118,28 +118,28 @@ public class EventsData
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<RoomType, float> pair in roomsRolledNumber)
             {
-                num +=((int)pair.Value);
+                count +=((int)pair.Value);
             }
             foreach (KeyValuePair<RoomType, float> pair in roomsUnlockedWithCardNumber)
             {
-                num += ((int)pair.Value);
+                count += ((int)pair.Value);
             }
-            return num;
+            return count;
         }
     }
     public int RolledRoomsNumber
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<RoomType, float> pair in roomsRolledNumber)
             {
-                num += ((int)pair.Value);
+                count += ((int)pair.Value);
             }
-            return num;
+            return count;
         }
     }
 
@@ -445,9 +445,9 @@ public class EventsTracker
         eventsData.foodConsumed++;
     }
 
-    public void OnGainSP(int num)
+    public void OnGainSP(int points)
     {
-        eventsData.gainedSP += num; 
+        eventsData.gainedSP += points; 
     }
     public void OnBoughtCardInShop(CardInfo card, int price)
     {
@@ -496,19 +496,19 @@ public class EventsTracker
             GameManager.Instance.UnlockAchievement("peace");
         }
     }
-    public void OnSuccessfullRoar()
+    public void OnSuccessfulRoar()
     {
         eventsData.roarsOnEnemyNum++;
     }
-    public void OnAttack(TargetType attackType, bool isSuccessfull, int damage = 0)
+    public void OnAttack(TargetType attackType, bool isSuccessful, int damage = 0)
     {
         // No bounds check; attackType must map to 0, 1 or 2.
         eventsData.totalAttacks[(int)attackType]++;
-        if(isSuccessfull)
+        if(isSuccessful)
         {
             eventsData.succesfullHits[(int)attackType]++;
         }
-        // Damage is added even when isSuccessfull is false, so callers pass 0 for absorbed hits.
+        // Damage is added even when isSuccessful is false, so callers pass 0 for absorbed hits.
         eventsData.hitsDamage[(int)attackType] += damage;
     }
     

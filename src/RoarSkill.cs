@@ -28,7 +28,7 @@ public class RoarSkill : ActiveSkill
                 Roar(executor, target);
             }, info.PerformTime);
             // The tracker is told at once, while the push itself is delayed.
-            GameManager.Instance.eventsTracker.OnSuccessfullRoar();
+            GameManager.Instance.eventsTracker.OnSuccessfulRoar();
 
             return true;
         }
