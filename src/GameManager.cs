@@ -209,7 +209,7 @@ public class GameManager : MonoBehaviour, ISerializable
     /// <summary>
     /// Food use is scaled by difficulty: 0.75 for Casual, 1.25 for Extreme and 1 for Regular.
     /// </summary>
-    public float FoodConsumtion
+    public float FoodConsumption
     {
         get
         {

@@ -546,7 +546,7 @@ public class Player : Character
             return;
         }
 
-        Hunger -= GameManager.Instance.FoodConsumtion;
+        Hunger -= GameManager.Instance.FoodConsumption;
 
         if (GameManager.Instance.TurnNumber - lastSleepTurn >= turnsBeforeNeedRest && !HasStatus(StatusType.NeedRest)
             && !HasStatus(StatusType.Tired) && !HasStatus(StatusType.Energized))

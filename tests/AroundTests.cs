@@ -137,6 +137,6 @@ public class AroundTests
         Assert.Equal(ScreenType.GameLevel, Game.Screen);
         Assert.Equal(RoomType.Start, Game.Hero.LocationRoom.Type);
         game.Do("press WaitButton");
-        Assert.Equal(Game.Hero.MaxHunger - Game.Manager.FoodConsumtion, Game.Hero.Hunger); // hunger falls once a turn
+        Assert.Equal(Game.Hero.MaxHunger - Game.Manager.FoodConsumption, Game.Hero.Hunger); // hunger falls once a turn
     }
 }
