@@ -427,7 +427,7 @@ public class GameManager : MonoBehaviour, ISerializable
 
         // A seed of 0 means a random seed. A random draw that returns 0 is therefore kept as 0
         // rather than replaced.
-        int _seed = seed == 0 ? UnityEngine.Random.Range(int.MinValue, int.MaxValue) : seed;
+        int levelSeed = seed == 0 ? UnityEngine.Random.Range(int.MinValue, int.MaxValue) : seed;
         currentLevel = null;
 
         DestroyCurrentLevel();
@@ -435,7 +435,7 @@ public class GameManager : MonoBehaviour, ISerializable
 
         // Load level
         currentLevel = levelGenerator.GenerateLevel(number,
-            customTestLevel == null ? testLevelInfo.Description(_seed) : customTestLevel, _seed);
+            customTestLevel == null ? testLevelInfo.Description(levelSeed) : customTestLevel, levelSeed);
 
         // Player exist so spawn him
         if (spawnPlayer)
@@ -456,17 +456,17 @@ public class GameManager : MonoBehaviour, ISerializable
     // Resurrecting means moving a player to another new room
     public void Resurrect(Player player)
     {
-        Room roomRandomRoom = CurrentLevel.GetRandomHiddenRoom();
+        Room randomRoom = CurrentLevel.GetRandomHiddenRoom();
 
         // Unknown rooms are turned into a real room first, and any enemy in the target room is
         // removed, so the player never arrives straight into a fight.
-        if (roomRandomRoom.Type == RoomType.Unknown)
-            roomRandomRoom = CurrentLevel.ReplaceRoom(roomRandomRoom, null, true, false, true, true, false, false);
+        if (randomRoom.Type == RoomType.Unknown)
+            randomRoom = CurrentLevel.ReplaceRoom(randomRoom, null, true, false, true, true, false, false);
 
-        if (roomRandomRoom.HasEnemy)
-            DestroyImmediate(roomRandomRoom.RoomCharacter.gameObject);
+        if (randomRoom.HasEnemy)
+            DestroyImmediate(randomRoom.RoomCharacter.gameObject);
 
-        player.Move(roomRandomRoom, true);
+        player.Move(randomRoom, true);
     }
 
     public void RestartGame()
@@ -1030,15 +1030,15 @@ public class GameManager : MonoBehaviour, ISerializable
 
     public void TeleportToRandomRoom(Character character)
     {
-        Room roomOfEvade = CurrentLevel.GetRandomHiddenRoom();
+        Room randomRoom = CurrentLevel.GetRandomHiddenRoom();
 
-        if (roomOfEvade.Type == RoomType.Unknown)
-            roomOfEvade = CurrentLevel.ReplaceRoom(roomOfEvade, null, true, false, true, true, false, false);
+        if (randomRoom.Type == RoomType.Unknown)
+            randomRoom = CurrentLevel.ReplaceRoom(randomRoom, null, true, false, true, true, false, false);
 
-        if (roomOfEvade.HasEnemy)
-            DestroyImmediate(roomOfEvade.RoomCharacter.gameObject);
+        if (randomRoom.HasEnemy)
+            DestroyImmediate(randomRoom.RoomCharacter.gameObject);
 
-        character.Move(roomOfEvade, true);
+        character.Move(randomRoom, true);
     }
 
     public bool InstallLadder()
