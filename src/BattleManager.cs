@@ -245,8 +245,8 @@ public class BattleManager : MonoBehaviour, ISerializable
     /// </summary>
     public void PerformPlayerAction(SkillType skillType)
     {
-        // Ignores clicks out of turn or while buttons are disabled. Line 486 disables them, which
-        // blocks a second action.
+        // Ignores clicks out of turn or while buttons are disabled. ToggleControls(false) below
+        // disables them, which blocks a second action.
         if (!isPlayerTurn || !battleUI.IsButtonsInteractable)
         {
             return;
