@@ -386,7 +386,7 @@ public class Level : ISerializable
         RoomConnection newConnection = Object.Instantiate(PrefabManager.Instance.roomConnectionPrefab.gameObject, GameManager.Instance.levelGenerator.levelHolder.transform).GetComponent<RoomConnection>();
         // Midpoint in world units with 250 by 150 per cell, matching room placement in
         // GenerateRoom.
-        newConnection.transform.position = new Vector3((fromRoom.location.x + toLocation.x) * 250 / 2, (fromRoom.location.y + toLocation.y) * 150 / 2);
+        newConnection.transform.position = new Vector3((fromRoom.location.x + toLocation.x) * LevelGenerator.ROOM_STEP_X / 2, (fromRoom.location.y + toLocation.y) * LevelGenerator.ROOM_STEP_Y / 2);
         newConnection.FromRoom = fromRoom;
         newConnection.ToLocation = toLocation;
         newConnection.IsBlock = true;
@@ -435,7 +435,7 @@ public class Level : ISerializable
         Room newRoom = Object.Instantiate(PrefabManager.Instance.GetPrefab(type));
         ((RoomData)newRoom.GetState()).type = type;
         newRoom.transform.SetParent(GameManager.Instance.levelGenerator.levelHolder.transform);
-        newRoom.transform.localPosition = new Vector3(position.x * 250, position.y * 150);
+        newRoom.transform.localPosition = new Vector3(position.x * LevelGenerator.ROOM_STEP_X, position.y * LevelGenerator.ROOM_STEP_Y);
         newRoom.location = position;
 
         // Each neighbour lookup returns null outside the map.
@@ -544,7 +544,7 @@ public class Level : ISerializable
         {
             // Every child of the level holder, rooms and connections, shifts by the same 250 by
             // 150 per cell.
-            GameManager.Instance.levelGenerator.levelHolder.transform.GetChild(i).transform.localPosition += new Vector3(left * 250, bottom * 150);
+            GameManager.Instance.levelGenerator.levelHolder.transform.GetChild(i).transform.localPosition += new Vector3(left * LevelGenerator.ROOM_STEP_X, bottom * LevelGenerator.ROOM_STEP_Y);
         }
 
         //expand camera
