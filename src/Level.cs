@@ -22,7 +22,7 @@ public class Level : ISerializable
     }
 
     /// <summary>
-    /// Connections are shared by both rooms they join, so tempList keeps each one to a single saved
+    /// Connections are shared by both rooms they join, so uniqueConnections keeps each one to a single saved
     /// entry.
     /// </summary>
     public void CreateSnapshot()
@@ -30,7 +30,7 @@ public class Level : ISerializable
         data.startCell = startCell;
         data.exitCell = exitCell;
 
-        List<RoomConnection> tempList = new List<RoomConnection>();
+        List<RoomConnection> uniqueConnections = new List<RoomConnection>();
 
         data.number = Number;
 
@@ -38,25 +38,25 @@ public class Level : ISerializable
         data.rooms.Clear();
         data.connections.Clear();
 
-        foreach (Room tr in gameMap)
+        foreach (Room room in gameMap)
         {
-            if (tr != null)
+            if (room != null)
             {
-                foreach (RoomConnection n in tr.roomConnections)
+                foreach (RoomConnection connection in room.roomConnections)
                 {
-                    if (tempList.Contains(n) == false)
+                    if (uniqueConnections.Contains(connection) == false)
                     {
-                        tempList.Add(n);
+                        uniqueConnections.Add(connection);
                     }
                 }
-                tr.CreateSnapshot();
-                data.rooms.Add((RoomData)(tr.GetState()));
+                room.CreateSnapshot();
+                data.rooms.Add((RoomData)(room.GetState()));
             }
         }
-        foreach (RoomConnection n in tempList)
+        foreach (RoomConnection connection in uniqueConnections)
         {
-            n.CreateSnapshot();
-            data.connections.Add((ConnectionData)(n.GetState()));
+            connection.CreateSnapshot();
+            data.connections.Add((ConnectionData)(connection.GetState()));
         }
     }
 
@@ -78,9 +78,9 @@ public class Level : ISerializable
         get
         {
             int count = 0;
-            foreach (Room tr in gameMap)
+            foreach (Room room in gameMap)
             {
-                if (tr != null)
+                if (room != null)
                 {
                     count++;
                 }
@@ -157,33 +157,33 @@ public class Level : ISerializable
         {
             if (GameManager.Instance.ActivePlayer.HasSkill(SkillType.Discoverer) == true)
             {
-                foreach (Room tr in GetRooms(RoomType.Unknown, true))
+                foreach (Room room in GetRooms(RoomType.Unknown, true))
                 {
-                    tr.ToggleActionBar(true);
+                    room.ToggleActionBar(true);
                 }
             }
             else
             {
-                foreach (Room tr in GetRooms(RoomType.Unknown, true))
+                foreach (Room room in GetRooms(RoomType.Unknown, true))
                 {
                     // Without Discoverer, only hidden rooms reachable from the player's room get
                     // action bars.
-                    if (GameManager.Instance.ActivePlayer.LocationRoom.IsConnected(tr, false, false, true) == true)
+                    if (GameManager.Instance.ActivePlayer.LocationRoom.IsConnected(room, false, false, true) == true)
                     {
-                        tr.ToggleActionBar(true);
+                        room.ToggleActionBar(true);
                     }
                     else
                     {
-                        tr.ToggleActionBar(false);
+                        room.ToggleActionBar(false);
                     }
                 }
             }
         }
         else
         {
-            foreach (Room tr in GetRooms(RoomType.Unknown, false))
+            foreach (Room room in GetRooms(RoomType.Unknown, false))
             {
-                tr.ToggleActionBar(false);
+                room.ToggleActionBar(false);
             }
         }
     }
@@ -482,11 +482,11 @@ public class Level : ISerializable
 
     public void StartRoomAnimations()
     {
-        foreach (Room tr in gameMap)
+        foreach (Room room in gameMap)
         {
-            if (tr != null)
+            if (room != null)
             {
-                tr.ToggleUnknownAnimation(true);
+                room.ToggleUnknownAnimation(true);
             }
         }
     }
@@ -499,36 +499,36 @@ public class Level : ISerializable
     {
         //shift rooms
         Room[,] newGameMap = new Room[gameMap.GetLength(0) + left + right, gameMap.GetLength(1) + bottom + top];
-        foreach (Room tr in gameMap)
+        foreach (Room room in gameMap)
         {
-            if (tr != null)
+            if (room != null)
             {
                 // Every room shifts by (left, bottom) so the new margin lies at low coordinates.
-                tr.location = tr.location + new Cell(left, bottom);
-                newGameMap[tr.location.x, tr.location.y] = tr;
+                room.location = room.location + new Cell(left, bottom);
+                newGameMap[room.location.x, room.location.y] = room;
             }
         }
 
         //shift connections
         if (left > 0 || bottom > 0)
         {
-            List<RoomConnection> tempList = new List<RoomConnection>();
+            List<RoomConnection> uniqueConnections = new List<RoomConnection>();
 
-            foreach (Room tr in gameMap)
+            foreach (Room room in gameMap)
             {
-                if (tr != null)
+                if (room != null)
                 {
-                    foreach (RoomConnection rc in tr.roomConnections)
+                    foreach (RoomConnection rc in room.roomConnections)
                     {
-                        if (tempList.Contains(rc) == false)
+                        if (uniqueConnections.Contains(rc) == false)
                         {
-                            tempList.Add(rc);
+                            uniqueConnections.Add(rc);
                         }
                     }
                 }
             }
             // Deduplicated so a connection shared by two rooms shifts once, not twice.
-            foreach (RoomConnection rc in tempList)
+            foreach (RoomConnection rc in uniqueConnections)
             {
                 rc.FromLocation = rc.FromLocation + new Cell(left, bottom);
                 rc.ToLocation = rc.ToLocation + new Cell(left, bottom);
@@ -563,18 +563,18 @@ public class Level : ISerializable
     /// </summary>
     public void RemoveRedundantEnemies()
     {
-        foreach (Room tr in gameMap)
+        foreach (Room room in gameMap)
         {
-            if (tr != null && tr.Type == RoomType.Chapel)
+            if (room != null && room.Type == RoomType.Chapel)
             {
-                List<Room> chapels = tr.GetConnectedRooms(true, false, false);
-                foreach (Room c in chapels)
+                List<Room> connectedRooms = room.GetConnectedRooms(true, false, false);
+                foreach (Room connectedRoom in connectedRooms)
                 {
-                    if (c.HasEnemy == true)
+                    if (connectedRoom.HasEnemy == true)
                     {
                         // DestroyImmediate, so HasEnemy is already false for later checks in this
                         // same pass.
-                        Object.DestroyImmediate(c.RoomCharacter.gameObject);
+                        Object.DestroyImmediate(connectedRoom.RoomCharacter.gameObject);
                     }
                 }
             }
@@ -586,28 +586,28 @@ public class Level : ISerializable
     /// </summary>
     public Room GetRandomHiddenRoom()
     {
-        List<Room> tempList = new List<Room>();
-        foreach (Room tr in gameMap)
+        List<Room> candidates = new List<Room>();
+        foreach (Room room in gameMap)
         {
-            if (tr != null && tr.IsVisible == false)
+            if (room != null && room.IsVisible == false)
             {
-                tempList.Add(tr);
+                candidates.Add(room);
             }
         }
-        if (tempList.Count > 0)
+        if (candidates.Count > 0)
         {
-            return tempList[Random.Range(0, tempList.Count)];
+            return candidates[Random.Range(0, candidates.Count)];
         }
 
-        foreach (Room tr in gameMap)
+        foreach (Room room in gameMap)
         {
-            if (tr != null && tr.Type != RoomType.Start && tr.HasEnemy == false)
+            if (room != null && room.Type != RoomType.Start && room.HasEnemy == false)
             {
-                tempList.Add(tr);
+                candidates.Add(room);
             }
         }
 
         // If no room qualifies the list is empty and indexing throws.
-        return tempList[Random.Range(0, tempList.Count)];
+        return candidates[Random.Range(0, candidates.Count)];
     }
 }
