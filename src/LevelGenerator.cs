@@ -80,7 +80,7 @@ public class LevelGenerator : MonoBehaviour
         return level;
     }
 
-    public Level GenerateLevel(int levelNumber, LevelDescription levelInfo, int seed)
+    public Level GenerateLevel(int levelNumber, LevelDescription levelDescription, int seed)
     {
         // The same divided seed drives both the layout and the background, so a run seed and level
         // number always rebuild the same level. Level number must not be zero.
@@ -89,7 +89,7 @@ public class LevelGenerator : MonoBehaviour
         // method keeps its own random sequence.
         Random.State state = Random.state;
         Random.InitState(seed);
-        Level level = GenerateLevel(levelNumber, levelInfo);
+        Level level = GenerateLevel(levelNumber, levelDescription);
         GenerateBackground(level.Size, seed);
         Random.state = state;
         return level;
@@ -451,14 +451,14 @@ public class LevelGenerator : MonoBehaviour
     /// <summary>
     /// Up and right are candidates when the neighbour is missing or exists but is not linked.
     /// </summary>
-    private void TryAddUpRightBlockingConnectionCell(Cell cellInPath, LevelDescription levelInfo, Level level, 
+    private void TryAddUpRightBlockingConnectionCell(Cell cellInPath, LevelDescription levelDescription, Level level, 
         ref List<Cell> blockConnectionsFromToUpDirection, ref List<Cell> blockConnectionsFromToRightDirection)
     {
-        if (cellInPath.y + 1 < levelInfo.dimensionY)
+        if (cellInPath.y + 1 < levelDescription.dimensionY)
             if (level.GetRoom(cellInPath.x, cellInPath.y + 1) == null || 
                 !level.GetRoom(cellInPath.x, cellInPath.y + 1).IsConnected(level.GetRoom(cellInPath), true, true, true))
                 blockConnectionsFromToUpDirection.Add(cellInPath);
-        if (cellInPath.x + 1 < levelInfo.dimensionX)
+        if (cellInPath.x + 1 < levelDescription.dimensionX)
             if (level.GetRoom(cellInPath.x + 1, cellInPath.y) == null ||
                 !level.GetRoom(cellInPath.x + 1, cellInPath.y).IsConnected(level.GetRoom(cellInPath), true, true, true))
                 blockConnectionsFromToRightDirection.Add(cellInPath);
