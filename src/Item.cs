@@ -72,9 +72,9 @@ public class Item : MonoBehaviour, ISerializable
                 spriteRenderer.sprite = spriteVariations[spriteNum];
             }
         }
-        foreach (var item in spriteRenderers)
+        foreach (var spriteRenderer in spriteRenderers)
         {
-            item.flipX = data.isInverted;
+            spriteRenderer.flipX = data.isInverted;
         }
     }
 
@@ -102,9 +102,9 @@ public class Item : MonoBehaviour, ISerializable
         if (isInvertable && Random.Range(0, 2) == 0)
         {
             data.isInverted = true;
-            foreach (var item in spriteRenderers)
+            foreach (var spriteRenderer in spriteRenderers)
             {
-                item.flipX = true;
+                spriteRenderer.flipX = true;
             }
         }
         spawnTurnNum = GameManager.Instance.TurnNumber;
@@ -211,9 +211,9 @@ public class Item : MonoBehaviour, ISerializable
 
     public void ToggleGrayscale(bool isOn)
     {
-        foreach (var item in spriteRenderers)
+        foreach (var spriteRenderer in spriteRenderers)
         {
-            item.material = isOn ? GameManager.Instance.grayscaleMaterial : GameManager.Instance.colorfulMaterial;
+            spriteRenderer.material = isOn ? GameManager.Instance.grayscaleMaterial : GameManager.Instance.colorfulMaterial;
         }
     }
 }
