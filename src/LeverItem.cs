@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class LeverItem : ActiveItem
 {
-    public bool IsBinded
+    public bool IsBound
     {
         get
         {

@@ -305,7 +305,7 @@ public class Room : MonoBehaviour, ISerializable
         foreach (Item item in items)
         {
             LeverItem lever = item as LeverItem;
-            if (lever != null && !lever.IsBinded)
+            if (lever != null && !lever.IsBound)
             {
                 lever.Init(connection, isLocked);
                 return;
