@@ -57,15 +57,15 @@ public class LootItem : ActiveItem
         {
             TutorialManager.Instance.OnTutorialEvent(TutorialEvent.LootItem);
             base.Use();
-            List<CardInfo> list = loot.RandomLoot(GameManager.Instance.CurrentLevel.Number);
-            GameManager.Instance.eventsTracker.OnPickUpItems(list, GameManager.Instance.CurrentLevel.Number);
+            List<CardInfo> lootCards = loot.RandomLoot(GameManager.Instance.CurrentLevel.Number);
+            GameManager.Instance.eventsTracker.OnPickUpItems(lootCards, GameManager.Instance.CurrentLevel.Number);
             // Keeps only the last four cards, after the full list has been reported to the events
             // tracker.
-            if (list.Count > 4)
+            if (lootCards.Count > 4)
             {
-                list.RemoveRange(0, list.Count - 4);
+                lootCards.RemoveRange(0, lootCards.Count - 4);
             }
-            int itemCount = list.Count;
+            int itemCount = lootCards.Count;
             int goldCount = loot.RandomGold(GameManager.Instance.CurrentLevel.Number);
             if (itemCount > 0 && audioSource != null && OnLootSound != null)
             {
@@ -100,7 +100,7 @@ public class LootItem : ActiveItem
                     {
                         // Each card is added to the player's inventory at the moment its dialog
                         // object is spawned.
-                        modalDetails.contentObjects[i] = Spawner.Instance.SpawnCard(GameManager.Instance.ActivePlayer.inventory.AddCard(list[i]));
+                        modalDetails.contentObjects[i] = Spawner.Instance.SpawnCard(GameManager.Instance.ActivePlayer.inventory.AddCard(lootCards[i]));
                     }
                 }
                 if (goldCount > 0)
