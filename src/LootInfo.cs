@@ -42,8 +42,7 @@ public class LootInfo : ScriptableObject
         lootStats.Clear();
         for(int i=1; i<=GameManager.Instance.MaxLevel; i++)
         {
-            LootStat s = loot.GetProperty(i).CalculateStats(i);
-            lootStats.Add(s);
+            lootStats.Add(loot.GetProperty(i).CalculateStats(i));
         }
     }
 }
