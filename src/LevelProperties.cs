@@ -71,11 +71,11 @@ public class LevelProperties<T1, T2> where T1 : LevelObject<T2>
     /// </summary>
     public T2 GetProperty(int levelNum)
     {
-        foreach (T1 n in overrideProperties)
+        foreach (T1 overrideProperty in overrideProperties)
         {
-            if (n.HasLevel(levelNum) == true)
+            if (overrideProperty.HasLevel(levelNum) == true)
             {
-                return n.value;
+                return overrideProperty.value;
             }
         }
         return defaultValue;
