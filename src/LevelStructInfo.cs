@@ -16,9 +16,9 @@ public struct StructPosition
     /// <summary>
     /// Parameter order is horizontal then vertical, the reverse of the field order.
     /// </summary>
-    public StructPosition(int structVariation, Cell location, bool isInvertedHorizontal, bool isInvertedVertical)
+    public StructPosition(int variationIndex, Cell location, bool isInvertedHorizontal, bool isInvertedVertical)
     {
-        variationIndex = structVariation;
+        this.variationIndex = variationIndex;
         this.location = location;
         this.isInvertedVertical = isInvertedVertical;
         this.isInvertedHorizontal = isInvertedHorizontal;
