@@ -106,14 +106,14 @@ public class Sector : MonoBehaviour
             // 2 triangles plus one of 10 degrees.
             int angleCount = (int) (degree / 45);
             float lastAngle = degree % 45;
-            int traingleCount = angleCount;
+            int triangleCount = angleCount;
             if (lastAngle != 0)
             {
-                traingleCount++;
+                triangleCount++;
             }
 
-            triangles = new ushort[3 * traingleCount];
-            vertices = new Vector2[traingleCount * 2 + 1];
+            triangles = new ushort[3 * triangleCount];
+            vertices = new Vector2[triangleCount * 2 + 1];
 
             // Rotating back by the whole part lets the remainder triangle always be drawn at the
             // same fixed edge.
