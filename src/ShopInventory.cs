@@ -66,10 +66,10 @@ public class ShopInventory : Inventory
     public override void SetState(IData data)
     {
         base.SetState(data);
-        ShopInventoryData sid = (ShopInventoryData)data;
-        this.data = sid;
-        levelNum = sid.levelNum;
-        shopTable = sid.shopTable;
+        ShopInventoryData shopInventoryData = (ShopInventoryData)data;
+        this.data = shopInventoryData;
+        levelNum = shopInventoryData.levelNum;
+        shopTable = shopInventoryData.shopTable;
     }
 
     public override void CreateSnapshot()
@@ -100,15 +100,15 @@ public class ShopInventory : Inventory
         {
             // Highlights up to two stocked cards, taken in table order, that is by lowest sell
             // modifier first.
-            int q = 2;
+            int highlightsLeft = 2;
             foreach (var item in shopTable.items)
             {
                 Card card = GetCard(item.id, cards);
                 if (card != null)
                 {
-                    q--;
+                    highlightsLeft--;
                     list.Add(card);
-                    if (q == 0)
+                    if (highlightsLeft == 0)
                         break;
                 }
             }
