@@ -131,17 +131,17 @@ public class Shopkeeper : Character {
                 totalWeight += weight.weight;
             }
 
-            float rd = UnityEngine.Random.Range(0f, totalWeight);
+            float roll = UnityEngine.Random.Range(0f, totalWeight);
 
             // If the weights array is empty the total is 0 and info stays null when Generate is
             // called.
             ShopInfo info = null;
             foreach (var weight in infoWeights) {
-                if (rd <= weight.weight) {
+                if (roll <= weight.weight) {
                     info = weight.shopInfo;
                     break;
                 }
-                rd -= weight.weight;
+                roll -= weight.weight;
             }
 
             inventory.Generate(info, levelNumber);
