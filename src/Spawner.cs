@@ -269,11 +269,11 @@ public class Spawner : MonoBehaviour
             card.cardInfo.image = noArtImage;
         }
 
-        GameObject g = Instantiate(cardPrefab);
-        UICard uiCard = g.GetComponent<UICard>();
+        GameObject cardObject = Instantiate(cardPrefab);
+        UICard uiCard = cardObject.GetComponent<UICard>();
         uiCard.Init(card);
 
-        return g;
+        return cardObject;
     }
 
 }
