@@ -22,9 +22,9 @@ public class StatModifier
     /// </summary>
     public string ToString(bool shortName)
     {
-        string type = statType == StatType.Accuracy || statType == StatType.CritChance || statType == StatType.Luck || statType == StatType.Evasion ? "%" : "";
+        string percentSign = statType == StatType.Accuracy || statType == StatType.CritChance || statType == StatType.Luck || statType == StatType.Evasion ? "%" : "";
 
         // Zero and negative values get no "+"; negatives keep their own minus sign.
-        return (isMultiplier ? "*" : (value > 0) ? "+" : "") + value + type + ' ' + LocalizationManager.GetTranslation(statType.ToString().ToUpper() + (shortName ? "_SHORT" : ""));
+        return (isMultiplier ? "*" : (value > 0) ? "+" : "") + value + percentSign + ' ' + LocalizationManager.GetTranslation(statType.ToString().ToUpper() + (shortName ? "_SHORT" : ""));
     }
 }
