@@ -123,7 +123,7 @@ public static class Utility
         int count = sortedValues.Count;
 
         if (count % 2 == 0)
-            return (int)((sortedValues[count / 2] + sortedValues[count / 2 - 1]) / 2);
+            return (sortedValues[count / 2] + sortedValues[count / 2 - 1]) / 2;
         return sortedValues[count / 2];
     }
 
